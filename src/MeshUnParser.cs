@@ -255,8 +255,6 @@ public static class MeshUnParser
         ReturnMesh.uv = uvs;
         ReturnMesh.uv2 = lv2;
         ReturnMesh.boneWeights = boneWeights;
-        if (currObj.mirror)
-            ReturnMesh = MirrorMesh(ReturnMesh);
         SetMesh(meshObject, ReturnMesh);
     }
     static int Summ(int[] arr)

@@ -1,0 +1,6 @@
+/// <summary>
+/// The application's shared state for the whole run.
+/// </summary>
+public class AppState : GlobalSingletonBehaviour<AppState>
+{
+}

@@ -1,0 +1,35 @@
+using DeviceStandIn;
+
+/// <summary>
+/// What the device reports about itself and its other apps.
+/// </summary>
+public static class SysUtilsProxy
+{
+  /// <summary>
+  /// The screen's diagonal in inches.
+  /// </summary>
+  public static float screenSize
+  {
+    get { return Device.ScreenSizeInches; }
+  }
+
+  public static float dpi
+  {
+    get { return Device.Dpi; }
+  }
+
+  public static bool isTV
+  {
+    get { return Device.IsTV; }
+  }
+
+  public static int apiLevel
+  {
+    get { return Device.ApiLevel; }
+  }
+
+  public static bool AppIsInstalled(string appId)
+  {
+    return !string.IsNullOrEmpty(appId) && Device.InstalledApps.Contains(appId);
+  }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the Android device the game runs on (no device here): the host sets what the
+// device reports (installed apps, screen density and size, TV, API level).
+using System.Collections.Generic;
+
+namespace DeviceStandIn
+{
+    public static class Device
+    {
+        public static readonly HashSet<string> InstalledApps = new HashSet<string>();
+        public static float Dpi = 160f;
+        public static float ScreenSizeInches = 5f;
+        public static bool IsTV;
+        public static int ApiLevel = 26;
+
+        public static void Reset()
+        {
+            InstalledApps.Clear();
+            Dpi = 160f;
+            ScreenSizeInches = 5f;
+            IsTV = false;
+            ApiLevel = 26;
+        }
+    }
+}

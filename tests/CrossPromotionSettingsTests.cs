@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using RENNOVIA.Services.CrossPromotion;
+using UnityEngine;
+using Xunit;
+
+public class CrossPromotionSettingsTests : HostTest
+{
+    static void RemoteSettingsFile(string json)
+    {
+        var file = Path.Combine(DataDir, "remote-settings.json");
+        File.WriteAllText(file, json);
+        Host.RemoteSettingsFile = file;
+        RemoteSettings.ForceUpdate();
+    }
+
+    [Fact]
+    public void RemoteSettingsStringsParseIntoKeysAndValues()
+    {
+        RemoteSettingsFile("{\"cp_langLoadingDelays_google\": \"en = 5, bad, x=1=2, de=7\", \"twice\": \"a=1,a=2\"}");
+        var parsed = CPRemoteSettings.ParseRemoteSettingsString(CPRemoteSettings.langLoadingDelaysKey);
+        Assert.Equal(2, parsed.Count);
+        Assert.Equal("5", parsed["en"]);
+        Assert.Equal("7", parsed["de"]);
+        Assert.Empty(CPRemoteSettings.ParseRemoteSettingsString("missing"));
+        Assert.Throws<ArgumentException>(() => CPRemoteSettings.ParseRemoteSettingsString("twice"));
+
+        bool flag = true;
+        Assert.True(CPRemoteSettings.TryParseBool("0", ref flag));
+        Assert.False(flag);
+        Assert.False(CPRemoteSettings.TryParseBool("2", ref flag));
+        var bounds = CPIconRemoteSettings.BoundsType.Visual;
+        Assert.False(CPRemoteSettings.TryParseEnum("collider", ref bounds));
+    }
+
+    [Fact]
+    public void IconVisibilityRulesComeFromRemoteSettings()
+    {
+        RemoteSettingsFile("{\"cp_iconAnalytics_google\": \"percents=175, minTime=2.5, bounds=Collider, testDrawBounds=true, showEvent=0\"}");
+        CPIconRemoteSettings.ParseAnalyticsKey();
+        Assert.Equal(1f, CPIconRemoteSettings.visibilityProportion);
+        Assert.Equal(2.5f, CPIconRemoteSettings.visibilityMinTime);
+        Assert.Equal(CPIconRemoteSettings.BoundsType.Collider, CPIconRemoteSettings.visibilityBoundsType);
+        Assert.True(CPIconRemoteSettings.enableTestDrawBounds);
+        Assert.False(CPIconRemoteSettings.enableShowAnalytics);
+        Assert.True(CPIconRemoteSettings.enableVisibilityAnalytics);
+    }
+
+    [Fact]
+    public void LocalPrefsKeepBoolsAndTimesAcrossARestart()
+    {
+        CPMgLocalPrefs.SetBool(CPMgLocalPrefs.CreateKey("shown"), true);
+        CPMgLocalPrefs.SetInt(CPMgLocalPrefs.CreateKey("two"), 2);
+        CPMgLocalPrefs.SetCurrentTimeOffset(CPMgLocalPrefs.CreateKey("opened"));
+        CPMgLocalPrefs.TriggerSaveToFile();
+        CPMgLocalPrefs.SetBool(CPMgLocalPrefs.CreateKey("unsaved"), true);
+
+        Host.Reset(DataDir);
+        Assert.True(CPMgLocalPrefs.GetBool("rennovia.cp.shown", false));
+        Assert.False(CPMgLocalPrefs.GetBool("rennovia.cp.two", true));
+        Assert.False(CPMgLocalPrefs.HasKey("rennovia.cp.unsaved"));
+        var opened = CPMgLocalPrefs.GetTimeOffset("rennovia.cp.opened", DateTimeOffset.MinValue);
+        Assert.InRange((DateTimeOffset.UtcNow - opened).TotalSeconds, 0, 5);
+        Assert.Equal(DateTimeOffset.MinValue, CPMgLocalPrefs.GetTimeOffset("rennovia.cp.none", DateTimeOffset.MinValue));
+    }
+}

@@ -87,10 +87,13 @@ public static class MgUnityExtension
   }
 
   /// <summary>
-  /// std stands for the platform's own store: Google Play on Android, the App Store on iOS.
+  /// std stands for the store the project settings name, and where they say std too, the
+  /// platform's own store: Google Play on Android, the App Store on iOS.
   /// </summary>
   public static MageAppStore AutoDetect(this MageAppStore store)
   {
+    if (store != MageAppStore.std) return store;
+    store = PrjSettings.instance.activePlatformSettings.appStore;
     if (store != MageAppStore.std) return store;
     return MgUnityHelper.platform == MageAppPlatform.ios ? MageAppStore.apple : MageAppStore.google;
   }

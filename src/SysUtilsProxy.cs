@@ -32,4 +32,16 @@ public static class SysUtilsProxy
   {
     return !string.IsNullOrEmpty(appId) && Device.InstalledApps.Contains(appId);
   }
+
+  /// <summary>
+  /// Launches an installed app; with quitAfterOpen this app closes behind it.
+  /// </summary>
+  public static void OpenApp(string appUri, bool quitAfterOpen)
+  {
+    Device.OpenApp(appUri);
+    if (quitAfterOpen)
+    {
+      UnityEngine.Application.Quit();
+    }
+  }
 }

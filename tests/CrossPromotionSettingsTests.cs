@@ -6,14 +6,6 @@ using Xunit;
 
 public class CrossPromotionSettingsTests : HostTest
 {
-    static void RemoteSettingsFile(string json)
-    {
-        var file = Path.Combine(DataDir, "remote-settings.json");
-        File.WriteAllText(file, json);
-        Host.RemoteSettingsFile = file;
-        RemoteSettings.ForceUpdate();
-    }
-
     [Fact]
     public void RemoteSettingsStringsParseIntoKeysAndValues()
     {

@@ -10,6 +10,41 @@ using Xunit;
 public abstract class HostTest
 {
     protected static readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId);
+    // One storage server for the run, over StorageRoot; the storage settings point at it.
+    protected static readonly string StorageRoot = Path.Combine(Path.GetTempPath(), "game-storage-" + System.Environment.ProcessId);
+    protected static readonly StorageServer.FileServer Storage = StartStorage();
+
+    static StorageServer.FileServer StartStorage()
+    {
+        Directory.CreateDirectory(StorageRoot);
+        var server = new StorageServer.FileServer(StorageRoot);
+        RENNOVIA.FileStorage.Client.settings.ovhEndpoint = server.Url + "/v1";
+        return server;
+    }
+
+    // Puts a file on the storage server at a path under its root, such as "v1/AUTH_studio/appconfig/x.json".
+    protected static void Serve(string path, string content)
+    {
+        var file = Path.Combine(StorageRoot, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, content);
+    }
+
+    protected static void RemoteSettingsFile(string json)
+    {
+        var file = Path.Combine(DataDir, "remote-settings.json");
+        File.WriteAllText(file, json);
+        Host.RemoteSettingsFile = file;
+        RemoteSettings.ForceUpdate();
+    }
+
+    // Runs frames until the condition holds (downloads finish in real time), at most ten seconds.
+    protected static void RunUntil(System.Func<bool> done)
+    {
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && watch.Elapsed.TotalSeconds < 10) { Host.Frame(); System.Threading.Thread.Sleep(1); }
+        Assert.True(done(), "timed out");
+    }
 
     protected HostTest()
     {

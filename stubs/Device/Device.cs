@@ -1,5 +1,5 @@
 // Stand-in for the Android device the game runs on (no device here): the host sets what the
-// device reports (installed apps, screen density and size, TV, API level).
+// device reports (installed apps, screen density and size, TV, API level) and records the apps it is asked to open.
 using System.Collections.Generic;
 
 namespace DeviceStandIn
@@ -11,10 +11,18 @@ namespace DeviceStandIn
         public static float ScreenSizeInches = 5f;
         public static bool IsTV;
         public static int ApiLevel = 26;
+        public static readonly List<string> OpenedApps = new List<string>();
+
+        public static void OpenApp(string appUri)
+        {
+            OpenedApps.Add(appUri);
+            UnityEngine.Host.Write("Device: open app " + appUri);
+        }
 
         public static void Reset()
         {
             InstalledApps.Clear();
+            OpenedApps.Clear();
             Dpi = 160f;
             ScreenSizeInches = 5f;
             IsTV = false;

@@ -158,6 +158,7 @@ namespace UnityEngine
         {
             if (type == typeof(Transform)) return go.transform;
             var c = (Component)CreateInstance(type);
+            Serialization.FillNulls(c);
             c.m_GameObject = go;
             go.m_Components.Add(c);
             if (live && c is MonoBehaviour mb && go.activeInHierarchy) Wake(mb);

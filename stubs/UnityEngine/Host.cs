@@ -16,6 +16,7 @@ namespace UnityEngine
         // The JSON file that RemoteSettings reads ({"key": value, ...}); null means no remote settings.
         public static string RemoteSettingsFile;
         public static bool Quiet;
+        public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         internal static void Write(string line)
         {
@@ -33,6 +34,8 @@ namespace UnityEngine
             LoadedScenes.Clear();
             SceneLoaded = null;
             RemoteSettingsFile = null;
+            InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            GL.Lines.Clear();
             UnityEngine.SceneManagement.SceneManager.s_Active = 0;
             Application.persistentDataPath = dataDir;
             Application.openedUrls.Clear();
@@ -48,6 +51,7 @@ namespace UnityEngine
 
         public static void Frame(float dt = FrameTime)
         {
+            GL.Lines.Clear();
             Time.Advance(dt);
             Input.BeginFrame(dt);
             Engine.Frame();

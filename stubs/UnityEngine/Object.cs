@@ -315,6 +315,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Engine.CreateInstance(type);
+            Serialization.FillNulls(so);
             so.name = string.Empty;
             Engine.Invoke(so, "Awake", null);
             Engine.Invoke(so, "OnEnable", null);

@@ -117,6 +117,7 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
         public float GetFloat(string name) { return m_Properties.TryGetValue(name, out var v) && v is float f ? f : 0f; }
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
+        public bool SetPass(int pass) { return true; }
     }
 
     public class Texture : Object

@@ -69,6 +69,7 @@ namespace UnityEngine
             {
                 var so = ScriptableObject.CreateInstance(type);
                 Serialization.Populate(so, JObject.Parse(File.ReadAllText(file)), null);
+                Serialization.FillNulls(so);
                 return so;
             }
             if (Texts.Contains(ext) && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(File.ReadAllBytes(file));
@@ -87,7 +88,7 @@ namespace UnityEngine
         {
             var fills = new List<KeyValuePair<object, JObject>>();
             var root = Build(json, null, fills);
-            foreach (var f in fills) Serialization.Populate(f.Key, f.Value, root);
+            foreach (var f in fills) { Serialization.Populate(f.Key, f.Value, root); Serialization.FillNulls(f.Key); }
             return root;
         }
 

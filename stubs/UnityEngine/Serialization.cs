@@ -72,6 +72,30 @@ namespace UnityEngine
         }
         static object Unskip(object v) { return v == Skip ? null : v; }
 
+        // Unity never leaves a serialized field of a [Serializable] class, array or list null.
+        internal static void FillNulls(object obj, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in SerializedFields(obj.GetType()))
+            {
+                var t = f.FieldType;
+                var v = f.GetValue(obj);
+                if (v == null)
+                {
+                    if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Engine.CreateInstance(t);
+                    else if (IsPlainSerializable(t)) v = Engine.CreateInstance(t);
+                    if (v != null) f.SetValue(obj, v);
+                }
+                if (v != null && IsPlainSerializable(v.GetType())) FillNulls(v, depth + 1);
+            }
+        }
+        static bool IsPlainSerializable(Type t)
+        {
+            return t.IsClass && !t.IsAbstract && t.IsSerializable && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+                && !typeof(Delegate).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t);
+        }
+
         // ---- DESIGN.md's JSON formats ----
         internal static void Populate(object target, JObject fields, GameObject root)
         {

@@ -181,6 +181,7 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return true; } }
         public static int targetFrameRate = -1;
+        public static NetworkReachability internetReachability { get { return Host.InternetReachability; } }
         public static bool runInBackground;
         public static readonly List<string> openedUrls = new List<string>();
         public static bool quitRequested { get; internal set; }

@@ -244,7 +244,7 @@ namespace RENNOVIA.Services.CrossPromotion
 
 			// Only failure callbacks fire here; success callbacks stay registered for the retry.
 			_bundles[eventArgs.bundleName].state = BundleState.RepeatedDownload;
-			SendFailureEventsToSubscribers(eventArgs.bundleName, false);
+			SendFailureEventsToSubscribers(eventArgs.bundleName, true);
 		}
 
 		private void AddCallbacks(string bundleName, Action<PromoPrefabLoadEventArgs> successHandler, Action<PromoPrefabLoadEventArgs> failureHandler)

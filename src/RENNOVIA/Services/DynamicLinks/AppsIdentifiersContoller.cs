@@ -260,7 +260,7 @@ namespace RENNOVIA.Services.DynamicLinks
 				return;
 			}
 			
-			AppsIdentifiersState data = CreateFromString(response.Content);
+			AppsIdentifiersState data = AppsIdentifiersState.CreateFromString(response.Content);
 			if (data == null)
 			{
 				LogError("received server responce. Can not process file content. Url: ", response.Url);

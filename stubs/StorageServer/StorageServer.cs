@@ -1,0 +1,77 @@
+// Stand-in for the game's file storage servers (OVH and Azure; unreachable here): a small static
+// HTTP file server on 127.0.0.1 over one folder. Tests start it on a free port; by hand:
+//   dotnet run --project stubs -- --root FOLDER [--port 8080]
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+
+namespace StorageServer
+{
+    public sealed class FileServer : IDisposable
+    {
+        readonly HttpListener m_Listener = new HttpListener();
+        readonly string m_Root;
+
+        public FileServer(string root, int port = 0)
+        {
+            m_Root = Path.GetFullPath(root);
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Url = "http://127.0.0.1:" + port;
+            m_Listener.Prefixes.Add(Url + "/");
+            m_Listener.Start();
+            Task.Run(Serve);
+        }
+
+        public string Url { get; private set; }
+        public int Requests { get; private set; }
+
+        async Task Serve()
+        {
+            while (m_Listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await m_Listener.GetContextAsync(); }
+                catch (Exception) { return; }
+                Requests++;
+                var path = Path.GetFullPath(Path.Combine(m_Root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+                var response = context.Response;
+                if (path.StartsWith(m_Root) && File.Exists(path))
+                {
+                    var bytes = File.ReadAllBytes(path);
+                    response.ContentLength64 = bytes.Length;
+                    await response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                }
+                else response.StatusCode = 404;
+                response.Close();
+            }
+        }
+
+        public void Dispose() { m_Listener.Close(); }
+
+        static int Main(string[] args)
+        {
+            string root = null;
+            int port = 8080;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--root") root = args[i + 1];
+                else if (args[i] == "--port") port = int.Parse(args[i + 1]);
+            }
+            if (root == null) { Console.Error.WriteLine("usage: --root FOLDER [--port 8080]"); return 2; }
+            using (var server = new FileServer(root, port))
+            {
+                Console.WriteLine("serving " + Path.GetFullPath(root) + " at " + server.Url + "; Enter stops");
+                Console.ReadLine();
+            }
+            return 0;
+        }
+    }
+}

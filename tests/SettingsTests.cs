@@ -1,0 +1,57 @@
+using System.IO;
+using System.Linq;
+using RENNOVIA.Services.CrossPromotion;
+using RENNOVIA.Services.DynamicLinks;
+using UnityEngine;
+using Xunit;
+
+public class SettingsTests : HostTest
+{
+    [Fact]
+    public void ShippedSettingsLoadAndDeriveTheirIds()
+    {
+        Assert.Equal("AppSettings_android_google", AppSettings.assetFullName);
+        var info = AppSettings.instance.appInfo;
+        Assert.Equal(MageAppType.free, info.activeAppType);
+        Assert.Equal("com.studio.example.kidsdraw.free", info.bundleIdentifier);
+        Assert.Equal("com.studio.example.kidsdraw", info.fullVersionAppId);
+        Assert.Equal("com.studio.example.kidsdraw.free", info.liteVersionAppId);
+        Assert.Equal("market://details?id=com.studio.example.kidsdraw", info.GetFullVersionUri());
+        Assert.Equal("Kids Drawing Lite", info.productName);
+        Assert.True(info.trackFullVersion);
+        Assert.True(info.IsCurrentAppProduct("kidsdraw"));
+
+        var ui = AppSettings.instance.ui;
+        Assert.Equal(MageAppUILang.en, ui.defaultLang);
+        Assert.True(ui.supportedLang[MageAppUILang.de]);
+        Assert.False(ui.supportedLang[MageAppUILang.ja]);
+        Assert.Equal("UI/Sounds/SingleClick", ui.uriClick);
+        Assert.Equal("00000000-0000-0000-0000-000000000000", AppSettings.instance.pns.oneSignalAppId);
+        Assert.Equal(120, AppSettings.instance.promo.unloadUnusedPromoDelay);
+        Assert.Equal(2f, AppSettings.instance.promo.iconSettings.animation.minDelay);
+        Assert.Equal(MageAppFadingMode.OutContinued, AppSettings.instance.effect.fading.mode);
+        Assert.Equal(MageAppStore.google, PrjSettings.instance.activePlatformSettings.appStore);
+    }
+
+    [Fact]
+    public void DebugButtonsDeleteTheSavedStatesAndTheCachedBundles()
+    {
+        foreach (var file in new[] { AppsIdentifiersState.localUri, CrossPromoState.localUri })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "{}");
+        }
+        var cache = Caching.GetCacheAt(0).path;
+        Directory.CreateDirectory(Path.Combine(cache, "google-prefab-puzzle-ico-1-en"));
+        Directory.CreateDirectory(Path.Combine(cache, "other"));
+
+        var platform = PrjSettings.instance.activePlatformSettings;
+        platform.DeleteAppsIdentifiersState();
+        platform.DeleteCrossPromoState();
+        platform.DeleteCPBundles();
+
+        Assert.False(File.Exists(AppsIdentifiersState.localUri));
+        Assert.False(File.Exists(CrossPromoState.localUri));
+        Assert.Equal(new[] { "other" }, Directory.GetDirectories(cache).Select(Path.GetFileName));
+    }
+}

@@ -1,6 +1,80 @@
+using System;
+using UnityEngine;
+
 /// <summary>
-/// The application's shared state for the whole run.
+/// The language the UI had and the one it has now.
+/// </summary>
+public class LanguageChangedEventArgs : EventArgs
+{
+  public LanguageChangedEventArgs(MageAppUILang oldLang, MageAppUILang newLang)
+  {
+    this.oldLang = oldLang;
+    this.newLang = newLang;
+  }
+
+  public MageAppUILang oldLang { get; private set; }
+
+  public MageAppUILang newLang { get; private set; }
+}
+
+/// <summary>
+/// The application's shared state for the whole run: the views that are open, the widget lock,
+/// the UI language and the parental gate service.
 /// </summary>
 public class AppState : GlobalSingletonBehaviour<AppState>
 {
+  public MageAppUIViewMode uiViewMode = MageAppUIViewMode.none;
+
+  /// <summary>
+  /// While set, widgets ignore touches.
+  /// </summary>
+  public bool lockWidgets;
+
+  public bool breakScroll;
+
+  public ParentalGateService parentalGateSvc = new ParentalGateService();
+
+  public event Action<LanguageChangedEventArgs> AppLanguageChanged;
+
+  private MageAppUILang _currentLang = MageAppUILang.none;
+
+  public bool isShowUIView
+  {
+    get { return uiViewMode != MageAppUIViewMode.none; }
+  }
+
+  public bool isShowInAppUIView
+  {
+    get { return (uiViewMode & MageAppUIViewMode.InAppView) != 0; }
+  }
+
+  public bool isShowParentalGate
+  {
+    get { return (uiViewMode & MageAppUIViewMode.ParentalGateView) != 0; }
+  }
+
+  /// <summary>
+  /// Starts at the default language of the settings; a change is told to AppLanguageChanged.
+  /// </summary>
+  public MageAppUILang currentLang
+  {
+    get
+    {
+      if (_currentLang == MageAppUILang.none)
+      {
+        _currentLang = AppSettings.instance.ui.defaultLang;
+      }
+      return _currentLang;
+    }
+    set
+    {
+      MageAppUILang oldLang = currentLang;
+      if (value == oldLang) return;
+      _currentLang = value;
+      if (AppLanguageChanged != null)
+      {
+        AppLanguageChanged(new LanguageChangedEventArgs(oldLang, value));
+      }
+    }
+  }
 }

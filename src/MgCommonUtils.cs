@@ -59,7 +59,7 @@ public static class MgCommonUtils
   /// </summary>
   public static void GetAppInStore(string appId, MageAppReferalsSource referalsSource)
   {
-    Application.OpenURL(GetAppStoreUriWithoutRef(appId) + "&referrer=utm_source%3D" + referalsSource.ConvertToString());
+    SysUtilsProxy.OpenStore(GetAppStoreUriWithoutRef(appId) + "&referrer=utm_source%3D" + referalsSource.ConvertToString());
   }
 
   public static bool IsAppInstalled(string appId)

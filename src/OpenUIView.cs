@@ -39,7 +39,7 @@ public class OpenUIView : ButtonWidget
 
     private GameObject _handleView;
 
-    protected AppState ayk;
+    protected AppState _mageAppState;
 
     #region Properties
 
@@ -89,7 +89,7 @@ public class OpenUIView : ButtonWidget
     {
         if (mode != modeUIView) { return; }
 
-        ayk.uiViewMode &= ~modeUIView;
+        _mageAppState.uiViewMode &= ~modeUIView;
     }
 
     #endregion
@@ -100,7 +100,7 @@ public class OpenUIView : ButtonWidget
     {
         base.DoAwake();
 
-        ayk = AppState.instance;
+        _mageAppState = AppState.instance;
 
         // The listener is added on every Awake and removed in DoDestroy; the two must stay paired.
         Messenger.AddListener("MageAppUIViewEvent.CloseUIView", new Callback<MageAppUIViewMode>(OnCloseUIView));
@@ -118,7 +118,7 @@ public class OpenUIView : ButtonWidget
     #region Protected methods
     protected override bool DoBreakTouch()
     {
-        return !widgetSettings.canExecute || ayk.isShowUIView || ayk.lockWidgets == true;
+        return !widgetSettings.canExecute || _mageAppState.isShowUIView || _mageAppState.lockWidgets == true;
     }
 
     protected void DoAction()
@@ -184,24 +184,24 @@ public class OpenUIView : ButtonWidget
     protected override void DoTouch()
     {
         // Touch can arrive before Awake has set the cached state.
-        if (ayk == null)
-            ayk = AppState.instance;
+        if (_mageAppState == null)
+            _mageAppState = AppState.instance;
 
-        if (!this.widgetSettings.canExecute || ayk.isShowUIView || ayk.lockWidgets == true) { return; }
+        if (!this.widgetSettings.canExecute || _mageAppState.isShowUIView || _mageAppState.lockWidgets == true) { return; }
 
         // The mode flag is set before the parental gate, so cancelling must clear it again.
-        ayk.uiViewMode |= modeUIView;
+        _mageAppState.uiViewMode |= modeUIView;
 
         Messenger.Broadcast("MageAppUIViewEvent.BeforeCreateUIView", modeUIView);
 
         if (this.widgetSettings.parentalGate)
         {
-            ayk.parentalGateSvc.CreateUIView(p=> 
+            _mageAppState.parentalGateSvc.CreateUIView(p=> 
             {
                 OnAction();
             },(r) => 
             {
-                ayk.uiViewMode &= ~modeUIView;
+                _mageAppState.uiViewMode &= ~modeUIView;
                 Messenger.Broadcast("MageAppUIViewEvent.CancelCreateUIView", modeUIView);
             });
         }

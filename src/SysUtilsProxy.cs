@@ -44,4 +44,20 @@ public static class SysUtilsProxy
       UnityEngine.Application.Quit();
     }
   }
+
+  /// <summary>
+  /// Opens a page of the store (a market:// address).
+  /// </summary>
+  public static void OpenStore(string storeUri)
+  {
+    Device.OpenStorePage(storeUri);
+  }
+
+  /// <summary>
+  /// Starts the store's in-app review of the app.
+  /// </summary>
+  public static void RequestReview(string appId)
+  {
+    Device.RequestReview(appId);
+  }
 }

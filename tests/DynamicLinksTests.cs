@@ -31,7 +31,7 @@ public class DynamicLinksTests : HostTest
         Assert.Contains("Analytics: " + Event + " {action=open, app=puzzle-paid, tag=puzzle}", Host.Log);
 
         Assert.True(links.OpenApp("colors", Event, MageAppReferalsSource.Cross));
-        Assert.Equal(new[] { "market://details?id=com.studio.example.colors.free&referrer=utm_source%3DCross" }, Application.openedUrls);
+        Assert.Equal(new[] { "market://details?id=com.studio.example.colors.free&referrer=utm_source%3DCross" }, Device.OpenedStorePages);
         Assert.Contains("Analytics: " + Event + " {action=openStore, app=colors, tag=colors}", Host.Log);
 
         Assert.False(links.OpenApp("nothing", Event, MageAppReferalsSource.Cross));

@@ -51,6 +51,7 @@ public abstract class HostTest
         if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         Host.Quiet = true;
         Host.Reset(DataDir);
+        RENNOVIA.Messenger.eventTable.Clear();
     }
 
     protected static Camera MainCamera(float size = 5f)
@@ -60,6 +61,20 @@ public abstract class HostTest
         var cam = go.AddComponent<Camera>();
         cam.orthographicSize = size;
         return cam;
+    }
+
+    // The screen point over a world point, for the default main camera on the 1024x768 screen.
+    protected static Vector2 Screen(float x, float y) { return new Vector2(512f + x * 76.8f, 384f + y * 76.8f); }
+
+    // A camera with a UIContainer in front of it at the world origin, as the game's scenes have, and
+    // the touch input that the logo scene starts.
+    protected static GameObject UIScene()
+    {
+        Beldero.Utils.InputMT.Instance.enabled = true;
+        var container = new GameObject("UIContainer");
+        container.transform.SetParent(MainCamera().transform, false);
+        container.transform.localPosition = new Vector3(0f, 0f, 10f);
+        return container;
     }
 
     // Adds a component to an inactive object, so the test can set its fields before Awake.

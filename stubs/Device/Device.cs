@@ -1,5 +1,5 @@
 // Stand-in for the Android device the game runs on (no device here): the host sets what the
-// device reports (installed apps, screen density and size, TV, API level) and records the apps it is asked to open.
+// device reports (installed apps, screen density and size, TV, API level) and records the apps, store pages and in-app reviews it is asked to open.
 using System.Collections.Generic;
 
 namespace DeviceStandIn
@@ -12,6 +12,21 @@ namespace DeviceStandIn
         public static bool IsTV;
         public static int ApiLevel = 26;
         public static readonly List<string> OpenedApps = new List<string>();
+        public static readonly List<string> OpenedStorePages = new List<string>();
+        public static readonly List<string> ReviewRequests = new List<string>();
+
+        public static void OpenStorePage(string storeUri)
+        {
+            OpenedStorePages.Add(storeUri);
+            UnityEngine.Host.Write("Device: open store page " + storeUri);
+        }
+
+        // The store's in-app review sheet for an app.
+        public static void RequestReview(string appId)
+        {
+            ReviewRequests.Add(appId);
+            UnityEngine.Host.Write("Device: in-app review of " + appId);
+        }
 
         public static void OpenApp(string appUri)
         {
@@ -23,6 +38,8 @@ namespace DeviceStandIn
         {
             InstalledApps.Clear();
             OpenedApps.Clear();
+            OpenedStorePages.Clear();
+            ReviewRequests.Clear();
             Dpi = 160f;
             ScreenSizeInches = 5f;
             IsTV = false;

@@ -373,6 +373,9 @@ namespace UnityEngine
             foreach (var mb in live) if (mb.m_Started && Live(mb)) SendMessage(mb, "Update", null);
             RunInvokes();
             RunCoroutines(false);
+            foreach (var go in s_Objects.Where(o => !o.m_Destroyed && o.activeInHierarchy).ToList())
+                foreach (var c in go.m_Components.ToList())
+                    if (c is IFrameTicked t && ((Behaviour)c).m_Enabled && !c.m_Destroyed) t.Tick(Time.deltaTime);
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && Live(mb)) SendMessage(mb, "LateUpdate", null);
             foreach (var cam in Object.FindObjectsOfType<Camera>())
                 if (cam.enabled) foreach (var mb in cam.GetComponents<MonoBehaviour>()) if (Live(mb)) SendMessage(mb, "OnPostRender", null);
@@ -401,8 +404,11 @@ namespace UnityEngine
             foreach (var mb in LiveBehaviours()) if (Live(mb)) SendMessage(mb, message, new[] { arg });
         }
 
+        // The application quits: every object is destroyed with its messages, then whatever those
+        // messages created is dropped.
         internal static void Clear()
         {
+            foreach (var go in s_Objects.Where(o => o.transform.m_Parent == null).ToList()) DestroyNow(go);
             foreach (var go in s_Objects.ToList()) { go.m_Destroyed = true; go.transform.m_Destroyed = true; foreach (var c in go.m_Components) c.m_Destroyed = true; }
             s_Objects.Clear();
             s_Coroutines.Clear();

@@ -96,13 +96,13 @@ namespace UnityEngine
         }
         internal override Object CloneAsset() { return new Material(this); }
 
-        // DESIGN.md's .mat: {"shader": name, "renderQueue": n, "properties": {"_Color": [r,g,b,a], "_MainTex": {"asset": path}, "_X": 1}}
+        // DESIGN.md's .mat: {"shader": name, "renderQueue": n, "properties": {"_Color": [r,g,b,a], "_MainTex": {"asset": path} or null, "_X": 1}}
         internal static Material FromJson(JObject j)
         {
             var m = new Material(Shader.Find((string)j["shader"] ?? "Standard"));
             m.renderQueue = (int?)j["renderQueue"] ?? 2000;
             foreach (var p in ((JObject)j["properties"] ?? new JObject()).Properties())
-                m.m_Properties[p.Name] = p.Value is JArray ? Serialization.FromJson(p.Value, typeof(Color), null)
+                m.m_Properties[p.Name] = p.Value.Type == JTokenType.Null ? null : p.Value is JArray ? Serialization.FromJson(p.Value, typeof(Color), null)
                     : p.Value is JObject ? Serialization.FromJson(p.Value, typeof(Texture), null) : (object)(float)p.Value;
             return m;
         }

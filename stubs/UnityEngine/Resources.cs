@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources (Unity cannot run here): loads the shipped assets of the
 // game's Resources folder in DESIGN.md's formats (.prefab and .asset JSON, .json/.txt/.bytes text,
-// .png textures, .mat materials). Loaded prefabs are inactive templates outside the scene.
+// .png textures, .mat materials, .wav sounds). Loaded prefabs are inactive templates outside the scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,6 +80,7 @@ namespace UnityEngine
                 return tex;
             }
             if (ext == ".mat" && type.IsAssignableFrom(typeof(Material))) return Material.FromJson(JObject.Parse(File.ReadAllText(file)));
+            if (ext == ".wav" && type.IsAssignableFrom(typeof(AudioClip))) return AudioClip.FromWav(File.ReadAllBytes(file));
             return null;
         }
 

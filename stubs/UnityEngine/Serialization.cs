@@ -147,7 +147,11 @@ namespace UnityEngine
                 if (o?["ref"] != null) return ResolveRef((string)o["ref"], (string)o["type"], type, root);
                 if (o?["asset"] != null) return Resources.Load((string)o["asset"], type);
                 if (o?["quad"] != null) { var q = Floats(o["quad"]); return Mesh.Quad(q[0], q[1]); }
-                throw new FormatException("Cannot read a " + type.Name + " from " + tok);
+                if (o == null || type.IsAbstract || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+                    throw new FormatException("Cannot read a " + type.Name + " from " + tok);
+                var inline = (Object)Engine.CreateInstance(type);
+                Populate(inline, o, root);
+                return inline;
             }
             if (type == typeof(Vector2)) { var v = Floats(tok); return new Vector2(v[0], v[1]); }
             if (type == typeof(Vector3)) { var v = Floats(tok); return new Vector3(v[0], v[1], At(v, 2, 0f)); }

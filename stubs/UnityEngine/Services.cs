@@ -224,6 +224,7 @@ namespace UnityEngine
         public float length;
         public float frameRate = 60f;
         public bool legacy = true;
+        public WrapMode wrapMode;
     }
 }
 

@@ -36,7 +36,24 @@ public class AppState : GlobalSingletonBehaviour<AppState>
 
   public event Action<LanguageChangedEventArgs> AppLanguageChanged;
 
+  private GameObject _uiContainer;
+
   private MageAppUILang _currentLang = MageAppUILang.none;
+
+  /// <summary>
+  /// The scene's object named UIContainer, where views are put.
+  /// </summary>
+  public GameObject uiContainer
+  {
+    get
+    {
+      if (_uiContainer == null)
+      {
+        _uiContainer = GameObject.Find("UIContainer");
+      }
+      return _uiContainer;
+    }
+  }
 
   public bool isShowUIView
   {

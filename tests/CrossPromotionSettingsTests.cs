@@ -28,13 +28,13 @@ public class CrossPromotionSettingsTests : HostTest
     [Fact]
     public void IconVisibilityRulesComeFromRemoteSettings()
     {
-        RemoteSettingsFile("{\"cp_iconAnalytics_google\": \"percents=175, minTime=2.5, bounds=Collider, testDrawBounds=true, showEvent=0\"}");
+        RemoteSettingsFile("{" + IconRemoteSettings + "}");
         CPIconRemoteSettings.ParseAnalyticsKey();
-        Assert.Equal(1f, CPIconRemoteSettings.visibilityProportion);
-        Assert.Equal(2.5f, CPIconRemoteSettings.visibilityMinTime);
-        Assert.Equal(CPIconRemoteSettings.BoundsType.Collider, CPIconRemoteSettings.visibilityBoundsType);
+        Assert.Equal(0.6f, CPIconRemoteSettings.visibilityProportion);
+        Assert.Equal(0.5f, CPIconRemoteSettings.visibilityMinTime);
+        Assert.Equal(CPIconRemoteSettings.BoundsType.Visual, CPIconRemoteSettings.visibilityBoundsType);
         Assert.True(CPIconRemoteSettings.enableTestDrawBounds);
-        Assert.False(CPIconRemoteSettings.enableShowAnalytics);
+        Assert.True(CPIconRemoteSettings.enableShowAnalytics);
         Assert.True(CPIconRemoteSettings.enableVisibilityAnalytics);
     }
 

@@ -30,6 +30,10 @@ public abstract class HostTest
         File.WriteAllText(file, content);
     }
 
+    // The icons' remote visibility rules: CPIconRemoteSettings reads them once a run, so every test
+    // that makes it read them writes these same ones first.
+    protected const string IconRemoteSettings = "\"cp_iconAnalytics_google\": \"percents=60, minTime=0.5, bounds=Visual, testDrawBounds=true, showEvent=true\"";
+
     protected static void RemoteSettingsFile(string json)
     {
         var file = Path.Combine(DataDir, "remote-settings.json");
@@ -48,8 +52,10 @@ public abstract class HostTest
 
     protected HostTest()
     {
-        if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
         Host.Quiet = true;
+        Host.Reset(DataDir);
+        // The last test's objects save their state as they go, so the data is wiped after them.
+        Directory.Delete(DataDir, true);
         Host.Reset(DataDir);
         RENNOVIA.Messenger.eventTable.Clear();
     }

@@ -31,7 +31,7 @@ namespace RENNOVIA.Services.CrossPromotion
 		{
 			_container = container;
 
-			var openAppLink = gameObject.GetComponentInChildren<OpenAppLinkButton>();
+			var openAppLink = gameObject.GetComponentInChildren<OpenAppLinkButton>(true);
 			if ( openAppLink != null ) {
 				openAppLink.uaEvent = uaEventType;
 				openAppLink.referalsSource = MageAppReferalsSource.Cross;

@@ -123,7 +123,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				bannerCloseCtrlObj = Object.Instantiate(bannerCloseCtrlObj);
 				if ( bannerCloseCtrlObj != null ) {
 					// setup parents and local coords
-					CrossUtils.SetParent(bannerCloseCtrlObj.transform, _prefabRealRootObj.transform, Vector3.forward);
+					CrossUtils.SetParent(bannerCloseCtrlObj.transform, _prefabRealRootObj.transform, Vector3.forward, Vector3.one);
 
 					// place at top edge of cross-promo banner
 					Vector3 newPos = bannerCloseCtrlObj.transform.position;

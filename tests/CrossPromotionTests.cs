@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using System.Linq;
+using RENNOVIA;
+using RENNOVIA.Services.CrossPromotion;
+using UnityEngine;
+using Xunit;
+
+public class CrossPromotionTests : HostTest
+{
+    const string Bundles = "v1/AUTH_studio/crosspromo/google-prefab-";
+    const string Clips = "{\"type\": \"Animation\", \"fields\": {\"playAutomatically\": false, \"m_Animations\": [{\"name\": \"intro\", \"length\": 0.5}, {\"name\": \"background\", \"length\": 0.5}]}}";
+
+    // Promo bundles with blank art: an icon 200 wide between its bound anchors, a banner with its
+    // app-link button.
+    static void ServeBundles(string tag, string icoCode)
+    {
+        Serve(Bundles + tag + "-ico-" + icoCode + "-en.unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": [{\"name\": \"CTRL\", \"children\": ["
+            + "{\"name\": \"Bounds\", \"children\": [{\"name\": \"left_top\", \"position\": [-100, 100, 0]}, {\"name\": \"right_bottom\", \"position\": [100, -100, 0]}]},"
+            + "{\"name\": \"art\", \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [200, 200]}}}, {\"type\": \"MeshRenderer\"}]}]}]}}}");
+        Serve(Bundles + tag + "-banner-1-en.unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": ["
+            + "{\"name\": \"CTRL\", \"children\": [{\"name\": \"art\", \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [1000, 600]}}}, {\"type\": \"MeshRenderer\"}]}]},"
+            + "{\"name\": \"button_open_app_link\", \"position\": [0, -250, 0], \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [300, 100]}}}, {\"type\": \"MeshRenderer\"}]},"
+            + "{\"name\": \"close_comp\", \"position\": [450, 250, -1], \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [80, 80, 1]}}]}]}}}");
+    }
+
+    static List<PromoIconCopy> LoadIcons(int count, bool bannerOfColors = true, string remote = "")
+    {
+        RemoteSettingsFile("{" + IconRemoteSettings + remote + "}");
+        UIScene().transform.parent.GetComponent<Camera>().orthographicSize = 384f;
+        OpenUIViewPromo.lockPromoTouches = false;
+        ServeBundles("colors", "2");
+        ServeBundles("puzzle", "1");
+        if (!bannerOfColors) System.IO.File.Delete(System.IO.Path.Combine(StorageRoot, Bundles + "colors-banner-1-en.unity3d"));
+        var manager = CrossManager.instance;
+        int banners = bannerOfColors ? count : count - 1;
+        RunUntil(() => Object.FindObjectsOfType<PromoIconOriginal>().Count(o => o.isReady) == count && Object.FindObjectsOfType<PromoBannerOriginal>().Count(o => o.isReady) == banners);
+        return manager.GetIconCopiesForCurrentLanguage();
+    }
+
+    // Puts an icon copy 200 wide at the world point, under the UIContainer.
+    static void Place(PromoIconCopy copy, float x)
+    {
+        copy.SetParent(GameObject.Find("UIContainer").transform, new Vector3(x, 0f, 0f), Vector3.one);
+        copy.SetSize(new Vector3(200f, 200f, 10f));
+    }
+
+    static Vector2 ScreenOf(Component c)
+    {
+        return Camera.main.WorldToScreenPoint(c.GetComponent<Collider>().bounds.center);
+    }
+
+    [Fact]
+    public void IconsLoadForTheLanguageAndACopyIsShownThenVisible()
+    {
+        var copies = LoadIcons(2);
+        Assert.Equal(new[] { "colors", "puzzle" }, copies.Select(c => c.appTag));
+        Assert.Same(CrossManager.instance.transform, copies[0].banner.transform.parent);
+        Host.Frame();
+        Assert.Contains("Analytics: cp_icon_google {action=show, tag=colors}", Host.Log);
+        Host.Run(0.6f);
+        Assert.Contains("Analytics: cp_icon_google {action=visible, tag=puzzle}", Host.Log);
+    }
+
+    [Fact]
+    public void ATapOnAnIconOpensItsBannerAndTheCloseButtonReleasesIt()
+    {
+        var copies = LoadIcons(2);
+        var copy = copies[1];
+        Place(copies[0], 3000f);
+        Place(copy, 0f);
+        Host.Frame();
+        Host.Tap(new Vector2(512f, 384f));
+        var banner = Object.FindObjectOfType<PromoBannerCopy>();
+        Assert.NotNull(banner);
+        Assert.Same(GameObject.Find("UIContainer").transform, banner.transform.parent);
+        Assert.Contains("Analytics: cp_icon_google {action=touch, tag=puzzle}", Host.Log);
+        Assert.True(AppState.instance.isShowUIView);
+        Host.Frame();
+
+        var link = banner.GetComponentInChildren<OpenAppLinkButton>();
+        Assert.Equal("puzzle", link.appKey);
+        Assert.Equal(CPAnalytics.bannerCustomEvent, link.uaEvent);
+        Host.Tap(ScreenOf(banner.GetComponentInChildren<CloseUIViewBanner>()));
+        Host.Frame();
+        Assert.True(banner == null);
+        Assert.False(AppState.instance.isShowUIView);
+        Assert.NotNull(copy.banner);
+        Assert.NotSame(banner, copy.banner.GetComponentInChildren<PromoBannerCopy>());
+    }
+
+    [Fact]
+    public void WithoutItsOwnBannerTheDefaultBannerOpensForTheApp()
+    {
+        var copies = LoadIcons(2, bannerOfColors: false);
+        Place(copies[1], 3000f);
+        Place(copies[0], 0f);
+        Host.Frame();
+        Host.Tap(new Vector2(512f, 384f));
+        var banner = Object.FindObjectOfType<DefaultBannerBehaviour>();
+        Assert.NotNull(banner);
+        var link = banner.GetComponentInChildren<OpenAppLinkButton>();
+        Assert.Equal("colors", link.appKey);
+        Host.Frame();
+        link.Touch();
+        Assert.Equal(new[] { "market://details?id=com.studio.example.colors.free&referrer=utm_source%3DCross" }, DeviceStandIn.Device.OpenedStorePages);
+        Assert.Contains("Analytics: cp_bannerDefault_google {action=openStore, app=colors, tag=colors}", Host.Log);
+    }
+
+    [Fact]
+    public void AnUnusedOriginalUnloadsAfterTheDelayUnlessAskedForAgain()
+    {
+        LoadIcons(2);
+        var manager = CrossManager.instance;
+        manager.RemoveAllActiveIcons();
+        Host.Run(100f);
+        Assert.Equal(2, manager.GetIconCopiesForCurrentLanguage().Count);
+        manager.RemoveAllActiveIcons();
+        Host.Run(119f);
+        Assert.Equal(2, Object.FindObjectsOfType<PromoIconOriginal>().Length);
+        Host.Run(2f);
+        Assert.Empty(Object.FindObjectsOfType<PromoIconOriginal>());
+        Assert.Empty(manager.GetIconCopiesForCurrentLanguage());
+    }
+
+    [Fact]
+    public void AnIconIsVisibleInsideTheCameraAndHiddenUnderAnOverlap()
+    {
+        var copies = LoadIcons(2);
+        foreach (var c in copies) c.SetMovementType(IconMovementType.Moving);
+        Place(copies[0], 0f);
+        Place(copies[1], 300f);
+        copies[1].AddStaticOverlappingArea(new Bounds(new Vector3(300f, 0f, 0f), new Vector3(200f, 200f, 10f)));
+        Host.Run(1f);
+        Assert.Contains("Analytics: cp_icon_google {action=visible, tag=colors}", Host.Log);
+        Assert.DoesNotContain("Analytics: cp_icon_google {action=visible, tag=puzzle}", Host.Log);
+        Assert.Contains(GL.Lines, l => l.Key == AppSettings.instance.promo.promoUsageLog.analytics.iconIsVisibleColor);
+
+
+        CrossManager.instance.RemoveAllActiveIcons();
+        Host.Frame();
+        Place(CrossManager.instance.GetIconCopiesForCurrentLanguage()[0], 0f);
+        Host.Run(1f);
+        Assert.Equal(1, LogCount("action=visible, tag=colors"));
+    }
+
+    [Fact]
+    public void AfterAPurchaseTheInappBannerShowsAndHoldsItsViewMode()
+    {
+        LoadIcons(2);
+        var manager = CrossManager.instance;
+        Assert.False(manager.isInappBannerEnabled);
+        Assert.Null(manager.GetInappBannerCopy());
+        manager.RegisterInappPurchase("AllPack");
+        Assert.True(manager.isInappBannerEnabled);
+        PromoBannerCopy banner = null;
+        RunUntil(() => (banner = manager.GetInappBannerCopy()) != null);
+        Host.Frame();
+        Assert.NotNull(banner.GetComponent<PromoBannerRennoviaEvents>());
+        Assert.True((AppState.instance.uiViewMode & MageAppUIViewMode.CrossPromotionView) != 0);
+        Assert.Equal(CPAnalytics.bannerInappEvent, banner.GetComponentInChildren<OpenAppLinkButton>().uaEvent);
+        Object.Destroy(banner.gameObject);
+        Host.Frame();
+        Assert.Equal(MageAppUIViewMode.none, AppState.instance.uiViewMode);
+    }
+
+    [Fact]
+    public void AtStartTheLastSessionsRateIsSentAndTheCacheClearedWhenAsked()
+    {
+        CPBundleLoadingAnalytics.IncreaseBundlesToLoadCounter();
+        var old = System.IO.Path.Combine(Caching.GetCacheAt(0).path, "google-prefab-old-ico-1-en");
+        System.IO.Directory.CreateDirectory(old);
+        LoadIcons(2, remote: ", \"cp_deleteCachedBundles_google_test\": true");
+        Assert.Contains("Analytics: cp_loadingBundles_google {successRate=0%}", Host.Log);
+        Assert.False(System.IO.Directory.Exists(old));
+    }
+
+    [Theory]
+    [InlineData(2048, 768, 0.8f)]
+    [InlineData(768, 1024, 1f)]
+    public void TheBannerFitsTheCameraOnWideAndNarrowScreens(int width, int height, float shrink)
+    {
+        UnityEngine.Screen.SetResolution(width, height, true);
+        var copy = LoadIcons(2)[1];
+        copy.banner.ShowCustomBanner();
+        var banner = Object.FindObjectOfType<PromoBannerCopy>();
+        var cam = Camera.main;
+        var box = CrossUtils.GetBoundsOfObjectGroupInWorldSpace(banner.gameObject);
+        Assert.InRange(box.size.x, 0f, shrink * 2f * cam.orthographicSize * cam.aspect + 0.01f);
+        Assert.InRange(box.size.y, 0f, 2f * cam.orthographicSize);
+        Assert.InRange(box.min.x, -cam.orthographicSize * cam.aspect - 0.01f, box.max.x);
+        Assert.InRange(box.max.x, box.min.x, cam.orthographicSize * cam.aspect + 0.01f);
+    }
+}

@@ -12,12 +12,12 @@ public class CrossPromotionTests : HostTest
 
     // Promo bundles with blank art: an icon 200 wide between its bound anchors, a banner with its
     // app-link button.
-    static void ServeBundles(string tag, string icoCode)
+    static void ServeBundles(string tag, string icoCode, string lang = "en")
     {
-        Serve(Bundles + tag + "-ico-" + icoCode + "-en.unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": [{\"name\": \"CTRL\", \"children\": ["
+        Serve(Bundles + tag + "-ico-" + icoCode + "-" + lang + ".unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": [{\"name\": \"CTRL\", \"children\": ["
             + "{\"name\": \"Bounds\", \"children\": [{\"name\": \"left_top\", \"position\": [-100, 100, 0]}, {\"name\": \"right_bottom\", \"position\": [100, -100, 0]}]},"
             + "{\"name\": \"art\", \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [200, 200]}}}, {\"type\": \"MeshRenderer\"}]}]}]}}}");
-        Serve(Bundles + tag + "-banner-1-en.unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": ["
+        Serve(Bundles + tag + "-banner-1-" + lang + ".unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": ["
             + "{\"name\": \"CTRL\", \"children\": [{\"name\": \"art\", \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [1000, 600]}}}, {\"type\": \"MeshRenderer\"}]}]},"
             + "{\"name\": \"button_open_app_link\", \"position\": [0, -250, 0], \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [300, 100]}}}, {\"type\": \"MeshRenderer\"}]},"
             + "{\"name\": \"close_comp\", \"position\": [450, 250, -1], \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [80, 80, 1]}}]}]}}}");
@@ -76,6 +76,14 @@ public class CrossPromotionTests : HostTest
         Assert.Contains("Analytics: cp_icon_google {action=touch, tag=puzzle}", Host.Log);
         Assert.True(AppState.instance.isShowUIView);
         Host.Frame();
+
+        var animation = banner.GetComponentInChildren<PromoAnimationBehaviour>().mainAnimation;
+        Assert.True(animation.IsPlaying("intro"));
+        Host.Run(0.6f);
+        Assert.False(animation.isPlaying);
+        bool background = false;
+        for (int i = 0; i < 360; i++) { Host.Frame(); background |= animation.IsPlaying("background"); }
+        Assert.True(background);
 
         var link = banner.GetComponentInChildren<OpenAppLinkButton>();
         Assert.Equal("puzzle", link.appKey);
@@ -141,6 +149,22 @@ public class CrossPromotionTests : HostTest
         Place(CrossManager.instance.GetIconCopiesForCurrentLanguage()[0], 0f);
         Host.Run(1f);
         Assert.Equal(1, LogCount("action=visible, tag=colors"));
+    }
+
+    [Fact]
+    public void ANewLanguagesIconsLoadAfterItsDelay()
+    {
+        LoadIcons(2, remote: ", \"cp_langLoadingDelays_google\": \"de=2\"");
+        ServeBundles("puzzle", "1", "de");
+        var manager = CrossManager.instance;
+        manager.RemoveAllActiveIcons();
+        AppState.instance.currentLang = MageAppUILang.de;
+        manager.ChangedLanguage();
+        Host.Run(1.5f);
+        Assert.Empty(manager.GetIconCopiesForCurrentLanguage());
+        Host.Run(0.6f);
+        RunUntil(() => Object.FindObjectsOfType<PromoIconOriginal>().Any(o => o.language == MageAppUILang.de && o.isReady));
+        Assert.Equal(new[] { "puzzle" }, manager.GetIconCopiesForCurrentLanguage().Select(c => c.appTag));
     }
 
     [Fact]

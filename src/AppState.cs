@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The language the UI had and the one it has now.
@@ -36,6 +37,22 @@ public class AppState : GlobalSingletonBehaviour<AppState>
 
   public event Action<LanguageChangedEventArgs> AppLanguageChanged;
 
+  private static bool _inited;
+  private static Action _onInited;
+
+  /// <summary>
+  /// Raised once the app state is up; one who subscribes later is called at once.
+  /// </summary>
+  public static event Action OnInited
+  {
+    add
+    {
+      if (_inited) value();
+      else _onInited += value;
+    }
+    remove { _onInited -= value; }
+  }
+
   private GameObject _uiContainer;
 
   private MageAppUILang _currentLang = MageAppUILang.none;
@@ -68,6 +85,38 @@ public class AppState : GlobalSingletonBehaviour<AppState>
   public bool isShowParentalGate
   {
     get { return (uiViewMode & MageAppUIViewMode.ParentalGateView) != 0; }
+  }
+
+  /// <summary>
+  /// Closes every view and unlocks the widgets, as at the start.
+  /// </summary>
+  public void ResetState()
+  {
+    uiViewMode = MageAppUIViewMode.none;
+    lockWidgets = false;
+    breakScroll = false;
+  }
+
+  public void LoadScene(int sceneIndex)
+  {
+    SceneManager.LoadScene(sceneIndex);
+  }
+
+  /// <summary>
+  /// The push banner's scene, or the main one.
+  /// </summary>
+  public void LoadScene(bool bannerScene)
+  {
+    AppSettings.SceneSettings scene = AppSettings.instance.scene;
+    LoadScene(bannerScene ? scene.bannerIndex : scene.mainIndex);
+  }
+
+  protected override void DoAwake()
+  {
+    _inited = true;
+    Action inited = _onInited;
+    _onInited = null;
+    if (inited != null) inited();
   }
 
   /// <summary>

@@ -135,6 +135,7 @@ public class IAPProxyController : GlobalSingletonBehaviour<IAPProxyController> {
     ResetState();
 
     _InAppProducts = InAppProducts.instance;
+    CountryAnalyzer.Init();
 
     // App Controler From Mage
     Messenger.AddListener("mg_iapReqProduct", OnRequestProductData);
@@ -409,6 +410,7 @@ public static class CountryAnalyzer
       // Guesses that end in UN are not stored, so the check and its event repeat on later reads.
       if (!countryWasChecked)
       {
+        paramsForAnalytics.Clear();
         checkCountry();
 
         paramsForAnalytics.Add("game_launch_number", RennoviaSomeAnalytics.currentGameLaunchCount);

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Key-value preferences kept as text in one JSON file under persistentDataPath; read when the
-/// instance starts, written by Save.
+/// instance starts, written by Save and when the app goes to the background or closes.
 /// </summary>
 public class MgLocalPrefs : GlobalSingletonBehaviour<MgLocalPrefs>
 {
@@ -92,6 +92,19 @@ public class MgLocalPrefs : GlobalSingletonBehaviour<MgLocalPrefs>
   public void SetValue<T>(string key, T value)
   {
     this[key] = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+  }
+
+  /// <summary>
+  /// Changes not saved yet are written when the app goes to the background or closes.
+  /// </summary>
+  private void OnApplicationPause(bool paused)
+  {
+    if (paused) Save(false);
+  }
+
+  protected override void DoDestroy()
+  {
+    Save(false);
   }
 
   /// <summary>

@@ -50,7 +50,7 @@ public class CrossPromotionSettingsTests : HostTest
         Host.Reset(DataDir);
         Assert.True(CPMgLocalPrefs.GetBool("rennovia.cp.shown", false));
         Assert.False(CPMgLocalPrefs.GetBool("rennovia.cp.two", true));
-        Assert.False(CPMgLocalPrefs.HasKey("rennovia.cp.unsaved"));
+        Assert.True(CPMgLocalPrefs.HasKey("rennovia.cp.unsaved"));
         var opened = CPMgLocalPrefs.GetTimeOffset("rennovia.cp.opened", DateTimeOffset.MinValue);
         Assert.InRange((DateTimeOffset.UtcNow - opened).TotalSeconds, 0, 5);
         Assert.Equal(DateTimeOffset.MinValue, CPMgLocalPrefs.GetTimeOffset("rennovia.cp.none", DateTimeOffset.MinValue));

@@ -1,5 +1,7 @@
 // Stand-in for the Android device the game runs on (no device here): the host sets what the
-// device reports (installed apps, screen density and size, TV, API level) and records the apps, store pages and in-app reviews it is asked to open.
+// device reports (installed apps, screen density and size, TV, API level, messages from other
+// apps) and it records the apps, store pages and in-app reviews it is asked to open and the
+// messages this app sends.
 using System.Collections.Generic;
 
 namespace DeviceStandIn
@@ -14,6 +16,20 @@ namespace DeviceStandIn
         public static readonly List<string> OpenedApps = new List<string>();
         public static readonly List<string> OpenedStorePages = new List<string>();
         public static readonly List<string> ReviewRequests = new List<string>();
+        // Messages other apps sent to this one, by action, and those this one sent.
+        public static readonly Dictionary<string, List<string>> Inbox = new Dictionary<string, List<string>>();
+        public static readonly List<string> SentMessages = new List<string>();
+
+        public static void SendMessage(string action, string message)
+        {
+            SentMessages.Add(action + ": " + message);
+            UnityEngine.Host.Write("Device: message " + action + ": " + message);
+        }
+
+        public static string[] ReadMessages(string action)
+        {
+            return Inbox.TryGetValue(action, out var messages) && messages.Count > 0 ? messages.ToArray() : null;
+        }
 
         public static void OpenStorePage(string storeUri)
         {
@@ -40,6 +56,8 @@ namespace DeviceStandIn
             OpenedApps.Clear();
             OpenedStorePages.Clear();
             ReviewRequests.Clear();
+            Inbox.Clear();
+            SentMessages.Clear();
             Dpi = 160f;
             ScreenSizeInches = 5f;
             IsTV = false;

@@ -17,6 +17,7 @@ namespace UnityEngine
         public static string RemoteSettingsFile;
         public static bool Quiet;
         public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static SystemLanguage SystemLanguage = SystemLanguage.English;
 
         internal static void Write(string line)
         {
@@ -47,6 +48,8 @@ namespace UnityEngine
             Resources.ClearCache();
             Screen.SetResolution(1024, 768, true);
             DeviceStandIn.Device.Reset();
+            OneSignal.Reset();
+            SystemLanguage = SystemLanguage.English;
         }
 
         public static void Frame(float dt = FrameTime)

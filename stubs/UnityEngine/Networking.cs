@@ -74,6 +74,7 @@ namespace UnityEngine
         public int bytesDownloaded { get { return bytes.Length; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public AssetBundle assetBundle { get { return m_Bundle ?? (m_Bundle = isDone && m_Error == null ? AssetBundle.LoadFromMemory(m_Bytes) : null); } }
+        public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
         public void Dispose() { }
     }
 

@@ -173,8 +173,17 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+        Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
+        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
+    }
+
     public static class Application
     {
+        public static SystemLanguage systemLanguage { get { return Host.SystemLanguage; } }
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "game-data");
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }

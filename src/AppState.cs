@@ -72,6 +72,14 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     }
   }
 
+  /// <summary>
+  /// The aspect bucket of the main camera.
+  /// </summary>
+  public MageAppAspectRatio aspect
+  {
+    get { return MgCommonUtils.GetAspectRatio(Camera.main); }
+  }
+
   public bool isShowUIView
   {
     get { return uiViewMode != MageAppUIViewMode.none; }

@@ -74,4 +74,20 @@ public static class MgCommonUtils
   {
     return appId;
   }
+
+  /// <summary>
+  /// The camera's aspect bucket, the longer side over the shorter: 4:3, 3:2, 16:10, 16:9 or 19:9
+  /// (2 and wider), each within 0.05.
+  /// </summary>
+  public static MageAppAspectRatio GetAspectRatio(Camera camera)
+  {
+    float aspect = camera.aspect >= 1f ? camera.aspect : 1f / camera.aspect;
+    if (aspect >= 1.95f) return MageAppAspectRatio.Aspect19by9;
+    float[] ratios = { 4f / 3f, 1.5f, 1.6f, 16f / 9f };
+    for (int i = 0; i < ratios.Length; i++)
+    {
+      if (Mathf.Abs(aspect - ratios[i]) <= 0.05f) return (MageAppAspectRatio)i;
+    }
+    return MageAppAspectRatio.AspectOthers;
+  }
 }

@@ -1,12 +1,15 @@
 // Stand-in for TouchKit, an outside gesture library (not served by any registry), written from the
 // callers here: recognizers fed each frame with the host's touches, recognizing taps, pans and
-// touches that enter an area.
+// touches that enter an area and swipes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public enum TKGestureRecognizerState { Possible, Began, RecognizedAndStillRecognizing, FailedOrEnded, Recognized }
+
+[Flags]
+public enum TKSwipeDirection { Left = 1, Right = 2, Up = 4, Down = 8, Horizontal = Left | Right, Vertical = Up | Down, All = Horizontal | Vertical }
 
 public struct TKRect
 {
@@ -177,6 +180,50 @@ public class TKAnyTouchRecognizer : TKAbstractGestureRecognizer
     }
 }
 
+// One finger moving at least minimumDistanceCm in an allowed direction within timeToSwipe seconds;
+// recognized when it lifts, with its speed in cm per second.
+public class TKSwipeRecognizer : TKAbstractGestureRecognizer
+{
+    public event Action<TKSwipeRecognizer> gestureRecognizedEvent;
+    public TKSwipeDirection completedSwipeDirection;
+    public float swipeVelocity;
+    readonly TKSwipeDirection _direction;
+    readonly float _minimumDistanceCm, _timeToSwipe;
+    float _startTime;
+    Vector2 _startPoint;
+
+    public TKSwipeRecognizer(TKSwipeDirection direction, float minimumDistanceCm = 2f, float timeToSwipe = 0.5f)
+    {
+        _direction = direction;
+        _minimumDistanceCm = minimumDistanceCm;
+        _timeToSwipe = timeToSwipe;
+    }
+
+    protected override void TouchBegan(Touch touch)
+    {
+        if (_trackingTouches.Count > 1) return;
+        state = TKGestureRecognizerState.Began;
+        _startTime = Time.time;
+        _startPoint = touch.position;
+    }
+
+    protected override void TouchEnded()
+    {
+        if (_trackingTouches.Count > 1) return;
+        var move = touchLocation() - _startPoint;
+        float cm = move.magnitude / PixelsPerCm, time = Mathf.Max(Time.time - _startTime, Time.deltaTime);
+        var direction = Mathf.Abs(move.x) >= Mathf.Abs(move.y) ? (move.x < 0f ? TKSwipeDirection.Left : TKSwipeDirection.Right) : (move.y < 0f ? TKSwipeDirection.Down : TKSwipeDirection.Up);
+        if (state == TKGestureRecognizerState.Began && cm >= _minimumDistanceCm && time <= _timeToSwipe && (_direction & direction) != 0)
+        {
+            completedSwipeDirection = direction;
+            swipeVelocity = cm / time;
+            state = TKGestureRecognizerState.Recognized;
+            gestureRecognizedEvent?.Invoke(this);
+        }
+        state = TKGestureRecognizerState.Possible;
+    }
+}
+
 // The library's object: it keeps the recognizers and feeds them the touches every frame.
 public class TouchKit : MonoBehaviour
 {
@@ -198,6 +245,16 @@ public class TouchKit : MonoBehaviour
     }
 
     public float ScreenPixelsPerCm { get { return Screen.dpi / 2.54f; } }
+
+    // World units per screen pixel of the main camera.
+    public Vector2 pixelsToUnityUnitsMultiplier
+    {
+        get
+        {
+            var cam = Camera.main;
+            return cam == null ? Vector2.one : new Vector2(2f * cam.orthographicSize * cam.aspect / Screen.width, 2f * cam.orthographicSize / Screen.height);
+        }
+    }
 
     public static void addGestureRecognizer(TKAbstractGestureRecognizer recognizer)
     {

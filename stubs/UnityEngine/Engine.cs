@@ -234,23 +234,36 @@ namespace UnityEngine
             s_PendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
+        // A destroyed object's behaviours all get OnDisable, then all get OnDestroy; only then are
+        // the objects gone.
         internal static void DestroyNow(Object obj)
         {
             if (Object.IsNull(obj)) return;
             if (obj is GameObject go)
             {
-                bool active = go.activeInHierarchy;
-                foreach (var child in go.transform.m_Children.ToArray()) DestroyNow(child.m_GameObject);
-                foreach (var c in go.m_Components.ToArray()) if (!(c is Transform)) DestroyComponent(c, active);
-                go.m_Destroyed = true;
-                go.transform.m_Destroyed = true;
+                var objects = Hierarchy(go).ToList();
+                var behaviours = objects.SelectMany(o => o.m_Components.OfType<MonoBehaviour>()).Where(b => !b.m_Destroyed).ToList();
+                if (go.activeInHierarchy)
+                    foreach (var mb in behaviours) if (mb.m_Enabled && mb.m_Awoken) SendMessage(mb, "OnDisable", null);
+                foreach (var mb in behaviours) if (mb.m_Awoken) SendMessage(mb, "OnDestroy", null);
+                foreach (var o in objects)
+                {
+                    foreach (var c in o.m_Components) Forget(c);
+                    o.m_Destroyed = true;
+                    s_Objects.Remove(o);
+                }
                 if (go.transform.m_Parent != null) go.transform.m_Parent.m_Children.Remove(go.transform);
-                s_Objects.Remove(go);
             }
             else if (obj is Component comp)
             {
                 if (comp is Transform) return;
-                DestroyComponent(comp, comp.m_GameObject.activeInHierarchy);
+                if (comp is MonoBehaviour mb && mb.m_Awoken)
+                {
+                    if (comp.m_GameObject.activeInHierarchy && mb.m_Enabled) SendMessage(mb, "OnDisable", null);
+                    SendMessage(mb, "OnDestroy", null);
+                }
+                Forget(comp);
+                comp.m_GameObject.m_Components.Remove(comp);
             }
             else
             {
@@ -259,15 +272,16 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyComponent(Component c, bool active)
+        static IEnumerable<GameObject> Hierarchy(GameObject go)
         {
-            if (c is MonoBehaviour mb && mb.m_Awoken)
-            {
-                if (active && mb.m_Enabled) SendMessage(mb, "OnDisable", null);
-                SendMessage(mb, "OnDestroy", null);
-            }
+            yield return go;
+            foreach (var child in go.transform.m_Children.ToList())
+                foreach (var o in Hierarchy(child.m_GameObject)) yield return o;
+        }
+
+        static void Forget(Component c)
+        {
             c.m_Destroyed = true;
-            c.m_GameObject.m_Components.Remove(c);
             if (c is MonoBehaviour owner)
             {
                 StopCoroutines(owner, x => true);

@@ -14,18 +14,18 @@ public class BundleLoadingTests : HostTest
     [Fact]
     public void CallersOfOneBundleShareOneDownloadAndALaterOneGetsAFreshPrefab()
     {
-        const string name = "google-prefab-puzzle-ico-1-en";
-        Serve(Bundles + name + ".unity3d", "{\"assets\": {\"puzzle\": {\"name\": \"puzzle\", \"children\": [{\"name\": \"TOUCH_CTRL\"}]}}}");
+        const string name = "google-prefab-shared-ico-1-en";
+        Serve(Bundles + name + ".unity3d", "{\"assets\": {\"shared\": {\"name\": \"shared\", \"children\": [{\"name\": \"TOUCH_CTRL\"}]}}}");
         var manager = Manager();
         var prefabs = new List<GameObject>();
-        int before = Storage.Requests;
+        string path = "/" + Bundles + name + ".unity3d";
         manager.GetPrefabAsync(name, a => prefabs.Add(a.prefab), null);
         manager.GetPrefabAsync(name, a => prefabs.Add(a.prefab), null);
         RunUntil(() => prefabs.Count == 2);
         manager.GetPrefabAsync(name, a => prefabs.Add(a.prefab), null);
         RunUntil(() => prefabs.Count == 3);
 
-        Assert.Equal(1, Storage.Requests - before);
+        Assert.Equal(1, Storage.RequestsFor(path));
         Assert.Same(prefabs[0], prefabs[1]);
         Assert.NotSame(prefabs[0], prefabs[2]);
         Assert.All(prefabs, p => Assert.Same(manager.transform, p.transform.parent));
@@ -36,7 +36,7 @@ public class BundleLoadingTests : HostTest
         GameObject cached = null;
         Manager().GetPrefabAsync(name, a => cached = a.prefab, null);
         RunUntil(() => cached != null);
-        Assert.Equal(1, Storage.Requests - before);
+        Assert.Equal(1, Storage.RequestsFor(path));
         Assert.Equal(0, LogCount("stage=success"));
     }
 

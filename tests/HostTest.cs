@@ -54,8 +54,13 @@ public abstract class HostTest
     {
         Host.Quiet = true;
         Host.Reset(DataDir);
-        // The last test's objects save their state as they go, so the data is wiped after them.
-        Directory.Delete(DataDir, true);
+        // The last test's objects save their state as they go, so the data is wiped after them;
+        // a download still finishing may write into the bundle cache meanwhile.
+        for (int attempt = 0; Directory.Exists(DataDir); attempt++)
+        {
+            try { Directory.Delete(DataDir, true); }
+            catch (IOException) when (attempt < 10) { System.Threading.Thread.Sleep(20); }
+        }
         Host.Reset(DataDir);
         RENNOVIA.Messenger.eventTable.Clear();
     }

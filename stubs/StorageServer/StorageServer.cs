@@ -2,6 +2,7 @@
 // HTTP file server on 127.0.0.1 over one folder. Tests start it on a free port; by hand:
 //   dotnet run --project stubs -- --root FOLDER [--port 8080]
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -31,7 +32,10 @@ namespace StorageServer
         }
 
         public string Url { get; private set; }
-        public int Requests { get; private set; }
+        readonly ConcurrentDictionary<string, int> m_Requests = new ConcurrentDictionary<string, int>();
+
+        // How many times a path was asked for, such as "/v1/AUTH_studio/crosspromo/a.unity3d".
+        public int RequestsFor(string path) { return m_Requests.TryGetValue(path, out var n) ? n : 0; }
 
         async Task Serve()
         {
@@ -40,7 +44,7 @@ namespace StorageServer
                 HttpListenerContext context;
                 try { context = await m_Listener.GetContextAsync(); }
                 catch (Exception) { return; }
-                Requests++;
+                m_Requests.AddOrUpdate(context.Request.Url.AbsolutePath, 1, (k, n) => n + 1);
                 var path = Path.GetFullPath(Path.Combine(m_Root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
                 var response = context.Response;
                 if (path.StartsWith(m_Root) && File.Exists(path))

@@ -127,12 +127,14 @@ namespace UnityEngine
             return true;
         }
 
+        // The object's behaviours and those of its children; with activeOnly, children that are
+        // inactive themselves are left out.
         static IEnumerable<MonoBehaviour> Behaviours(GameObject go, bool activeOnly)
         {
-            if (activeOnly && !go.m_ActiveSelf) yield break;
             foreach (var c in go.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed) yield return mb;
             foreach (var child in go.transform.m_Children.ToArray())
-                foreach (var mb in Behaviours(child.m_GameObject, activeOnly)) yield return mb;
+                if (!activeOnly || child.m_GameObject.m_ActiveSelf)
+                    foreach (var mb in Behaviours(child.m_GameObject, activeOnly)) yield return mb;
         }
 
         static void Wake(MonoBehaviour mb)

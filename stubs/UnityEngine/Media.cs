@@ -1,6 +1,7 @@
-// Stand-in for Unity's legacy animation, sound and GUITexture (Unity cannot run here): clips play
-// over frame time without moving anything, sounds play for their length without a sound, and
-// GUITexture keeps its colour.
+// Stand-in for Unity's legacy animation, sound, particles, GUITexture and RectTransform (Unity
+// cannot run here): clips play over frame time without moving anything, sounds play for their
+// length without a sound, particle systems only know whether they play, GUITexture keeps its
+// colour and RectTransform its size.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,18 @@ namespace UnityEngine
         public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Texture texture;
         public Rect pixelInset;
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class RectTransform : Component
+    {
+        public Vector2 sizeDelta;
     }
 
     public class AnimationState

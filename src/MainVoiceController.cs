@@ -1,3 +1,4 @@
+// Plain stand-in of the voice system (not part of these scripts).
 using UnityEngine;
 
 /// <summary>

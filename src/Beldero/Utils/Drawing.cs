@@ -1,3 +1,5 @@
+// Plain stand-in of the drawing engine (not part of these scripts): its settings, drawables and
+// screenshot state, as far as the drawing screen's GUI uses them.
 using UnityEngine;
 
 namespace Beldero.Utils
@@ -42,14 +44,5 @@ namespace Beldero.Utils
   public class Screenshotter : MonoBehaviour
   {
     public static int ScreenshotEncodingState;
-  }
-
-  /// <summary>
-  /// Chosen in the mini gallery: the next scene starts the drawing or the dancing mode.
-  /// </summary>
-  public class ChooseScriptMini : MonoBehaviour
-  {
-    public static bool TapDrawing;
-    public static bool TapDancing;
   }
 }

@@ -1,3 +1,4 @@
+// Plain stand-ins of the scenario player and the audio system (not part of these scripts).
 using System.Collections.Generic;
 using UnityEngine;
 

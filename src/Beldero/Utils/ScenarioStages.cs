@@ -1,3 +1,4 @@
+// Plain stand-in of the scenario engine's stages (not part of these scripts).
 namespace Beldero.Utils
 {
   /// <summary>

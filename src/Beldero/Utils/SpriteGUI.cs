@@ -1,3 +1,4 @@
+// Plain stand-in of the sprite GUI system (not part of these scripts): the widget under the touch.
 using System.Linq;
 using UnityEngine;
 

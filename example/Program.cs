@@ -45,6 +45,8 @@ static class Program
 
         if (prefab != null)
         {
+            // The logo scene, skipped here, would have started the touch input.
+            Beldero.Utils.InputMT.Instance.enabled = true;
             var container = new GameObject("UIContainer");
             container.transform.SetParent(camera.transform, false);
             container.transform.localPosition = new Vector3(0f, 0f, 10f);

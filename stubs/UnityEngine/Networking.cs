@@ -93,7 +93,6 @@ namespace UnityEngine
             catch (Newtonsoft.Json.JsonException) { return null; }
         }
 
-        public string[] GetAllAssetNames() { return m_Assets.Properties().Select(p => p.Name).ToArray(); }
         public Object LoadAsset(string name, Type type)
         {
             if (m_Destroyed || !(m_Assets[name] is JObject json)) return null;
@@ -121,7 +120,6 @@ namespace UnityEngine
         public static Cache GetCacheAt(int cacheIndex) { return new Cache { path = Path.Combine(Application.persistentDataPath, "UnityCache") }; }
         internal static string BundleFolder(string url) { return Path.Combine(GetCacheAt(0).path, Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath)); }
         public static bool IsVersionCached(string url, int version) { return File.Exists(Path.Combine(BundleFolder(url), version.ToString(), "__data")); }
-        public static bool ClearCache() { var p = GetCacheAt(0).path; if (Directory.Exists(p)) Directory.Delete(p, true); return true; }
     }
 
     public static class ColorUtility

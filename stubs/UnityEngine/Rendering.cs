@@ -72,7 +72,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
         public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
         public Ray ScreenPointToRay(Vector3 p) { p.z = nearClipPlane; return new Ray(ScreenToWorldPoint(p), transform.forward); }
-        public Ray ViewportPointToRay(Vector3 v) { v.z = nearClipPlane; return new Ray(ViewportToWorldPoint(v), transform.forward); }
     }
 
     public class Shader : Object
@@ -129,11 +128,10 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        static Texture2D s_Black, s_White;
+        static Texture2D s_Black;
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public static Texture2D blackTexture { get { return s_Black ?? (s_Black = new Texture2D(4, 4) { name = "black" }); } }
-        public static Texture2D whiteTexture { get { return s_White ?? (s_White = new Texture2D(4, 4) { name = "white" }); } }
 
         // Reads the size from a PNG header; other bytes are refused.
         public bool LoadImage(byte[] data)
@@ -219,11 +217,8 @@ namespace UnityEngine
         [SerializeField] internal bool m_Enabled = true;
         [SerializeField] Material[] m_Materials = new Material[0];
         bool m_Owns;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         public Material sharedMaterial { get { return m_Materials.FirstOrDefault(); } set { m_Materials = new[] { value }; m_Owns = false; } }
         public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_Owns = false; } }
         public Material material
@@ -322,20 +317,14 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public static bool Raycast(Ray ray) { return Raycast(ray, out _, float.PositiveInfinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             var hits = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = hits.FirstOrDefault();
             return hits.Length > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
-        }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var hits = new List<RaycastHit>();
             foreach (var c in Object.FindObjectsOfType<Collider>())

@@ -29,8 +29,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float smoothDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-        internal static float levelLoadTime;
         public static int frameCount { get; internal set; }
         public static int renderedFrameCount { get { return frameCount; } }
         public static float timeScale = 1f;
@@ -47,7 +45,7 @@ namespace UnityEngine
             smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime * 0.8f + deltaTime * 0.2f;
             time += deltaTime;
         }
-        internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = smoothDeltaTime = realtimeSinceStartup = levelLoadTime = 0f; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = smoothDeltaTime = realtimeSinceStartup = 0f; frameCount = 0; timeScale = 1f; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -75,19 +73,12 @@ namespace UnityEngine
         static Vector3 s_MousePosition;
 
         public static bool multiTouchEnabled = true;
-        public static bool simulateMouseWithTouches = true;
         public static Touch[] touches { get { return multiTouchEnabled ? s_Touches.ToArray() : s_Touches.Take(1).ToArray(); } }
         public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }
-        public static bool touchSupported { get { return true; } }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
         public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool anyKey { get { return s_MouseHeld; } }
         public static void ResetInputAxes() { s_KeysUp.Clear(); s_MouseDown = s_MouseUp = false; }
 
         internal static void TouchDown(int finger, Vector2 pos) { s_Queue.Add(() => Set(finger, pos, TouchPhase.Began)); }
@@ -206,15 +197,12 @@ namespace UnityEngine
         public static bool isDebugBuild = true;
         public static void Log(object message) { Host.Write(Text(message)); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Host.Write("Warning: " + Text(message)); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Host.Write("Error: " + Text(message)); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Host.Write("Exception: " + exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }
 
@@ -259,7 +247,6 @@ namespace UnityEngine.SceneManagement
         internal static void Loaded(int index)
         {
             s_Active = index;
-            Time.levelLoadTime = Time.time;
             Host.LoadedScenes.Add(index);
             Host.SceneLoaded?.Invoke(index);
         }

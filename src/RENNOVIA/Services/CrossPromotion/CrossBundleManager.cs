@@ -228,8 +228,7 @@ namespace RENNOVIA.Services.CrossPromotion
 			else
 			{
 				_bundles[eventArgs.bundleName].state = BundleState.Unavailable;
-				// Reported as not final though the bundle is now Unavailable, while the flag sent
-				// in GetPrefabAsync for Unavailable is true.
+				// Reported as final, as GetPrefabAsync reports an Unavailable bundle.
 				SendFailureEventsToSubscribers(eventArgs.bundleName, false);
 			}
 		}

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -119,8 +121,17 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     LoadScene(bannerScene ? scene.bannerIndex : scene.mainIndex);
   }
 
+  /// <summary>
+  /// A view that could not be made gives its mode back.
+  /// </summary>
+  private void OnShowUIView(MageAppUIViewMode mode, bool isSuccess)
+  {
+    if (!isSuccess) uiViewMode &= ~mode;
+  }
+
   protected override void DoAwake()
   {
+    Messenger.AddListener<MageAppUIViewMode, bool>(MageAppUIViewEvent.ShowUIView, OnShowUIView);
     _inited = true;
     Action inited = _onInited;
     _onInited = null;
@@ -128,7 +139,24 @@ public class AppState : GlobalSingletonBehaviour<AppState>
   }
 
   /// <summary>
-  /// Starts at the default language of the settings; a change is told to AppLanguageChanged.
+  /// The device's language as a UI language (by the language's English name), none when it has none.
+  /// </summary>
+  private static MageAppUILang SystemLang()
+  {
+    string name = Application.systemLanguage.ToString();
+    CultureInfo culture = CultureInfo.GetCultures(CultureTypes.NeutralCultures).FirstOrDefault(c => c.EnglishName == name);
+    return culture == null ? MageAppUILang.none : culture.TwoLetterISOLanguageName.ConvertToEnum(MageAppUILang.none);
+  }
+
+  protected override void DoDestroy()
+  {
+    if (Messenger.eventTable.ContainsKey(MageAppUIViewEvent.ShowUIView))
+      Messenger.RemoveListener<MageAppUIViewMode, bool>(MageAppUIViewEvent.ShowUIView, OnShowUIView);
+  }
+
+  /// <summary>
+  /// Starts at the system language when the settings are multi-language and support it, else at
+  /// their default language; a change is told to AppLanguageChanged.
   /// </summary>
   public MageAppUILang currentLang
   {
@@ -136,7 +164,9 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     {
       if (_currentLang == MageAppUILang.none)
       {
-        _currentLang = AppSettings.instance.ui.defaultLang;
+        AppSettings.UISettings ui = AppSettings.instance.ui;
+        MageAppUILang system = SystemLang();
+        _currentLang = ui.isMultiLang && system != MageAppUILang.none && ui.supportedLang.SafeGet(system, false) ? system : ui.defaultLang;
       }
       return _currentLang;
     }

@@ -117,6 +117,7 @@ public class CloseUIView : ButtonWidget
 					widgetSettings.canExecute = true;
 					AppState.instance.lockWidgets = lockState;
 					OnAction();
+					MgScreenFaderController.Run(MageAppFadingMode.In, fadingInTime);
 					Messenger.Broadcast("MageAppUIViewEvent.AfterCloseUIView", mode);
 			}));
 		}

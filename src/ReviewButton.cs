@@ -21,6 +21,7 @@ public class ReviewButton : BaseOpenUrlButton
 				AnalyticsService.instance.TrackEvent(_uaOpenUrlEvent, uaData);
 
 				ReviewRequestProxy.OpenReview();
+				PlayerPrefs.SetInt("rennovia_" + _uaOpenUrlEvent, PlayerPrefs.GetInt("rennovia_" + _uaOpenUrlEvent) + 1);
 			});
 		}
 		else
@@ -29,6 +30,7 @@ public class ReviewButton : BaseOpenUrlButton
 			AnalyticsService.instance.TrackEvent(_uaOpenUrlEvent, uaData);
 
 			ReviewRequestProxy.OpenReview();
+			PlayerPrefs.SetInt("rennovia_" + _uaOpenUrlEvent, PlayerPrefs.GetInt("rennovia_" + _uaOpenUrlEvent) + 1);
 		}
 	}
 }

@@ -118,6 +118,19 @@ public class DrawingGuiTests : HostTest
     }
 
     [Fact]
+    public void AfterTheReviewButtonTheHomeButtonNoLongerAsks()
+    {
+        ScenarioPlayer.SetVar("[enddraw]", true);
+        var review = Inactive<ReviewButton>("review");
+        review.gameObject.SetActive(true);
+        review.Touch();
+        GuiScene();
+        TapWidget(7);
+        Assert.False(PlayerPrefs.HasKey("FirstRate"));
+        ScenarioPlayer.SetVar("[enddraw]", false);
+    }
+
+    [Fact]
     public void TheCheatMakesTheLivingDrawablesWin()
     {
         GuiScene();

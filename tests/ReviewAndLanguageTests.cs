@@ -19,7 +19,7 @@ public class ReviewAndLanguageTests : HostTest
     }
 
     [Fact]
-    public void RatingThroughTheGateStoresItOpensTheStoreAndCloses()
+    public void RatingThroughTheGateStoresItOpensTheStoreClosesAndOutlivesAQuit()
     {
         UIScene();
         var view = Object.Instantiate(Resources.Load<GameObject>("UI/RateUsUIView"));
@@ -34,6 +34,13 @@ public class ReviewAndLanguageTests : HostTest
         Host.Frame();
         Assert.True(view == null);
         Assert.Equal(MageAppUIViewMode.none, AppState.instance.uiViewMode);
+
+        Object.Instantiate(Resources.Load<GameObject>("UI/ExitFormUIView"));
+        Host.Frame();
+        Host.Tap(Screen(2f, -2f));
+        Assert.True(Application.quitRequested);
+        Host.Reset(DataDir);
+        Assert.Equal("True", PlayerPrefs.GetString("Total/RENNOVIA/AppRated"));
     }
 
     [Fact]
@@ -91,6 +98,16 @@ public class ReviewAndLanguageTests : HostTest
     static string TextureOf(string objectName)
     {
         return GameObject.Find(objectName).GetComponent<Renderer>().material.mainTexture.name;
+    }
+
+    [Fact]
+    public void TheStartLanguageIsTheDevicesWhenSupported()
+    {
+        Host.SystemLanguage = SystemLanguage.Russian;
+        Assert.Equal(MageAppUILang.ru, AppState.instance.currentLang);
+        Host.Reset(DataDir);
+        Host.SystemLanguage = SystemLanguage.Japanese;
+        Assert.Equal(MageAppUILang.en, AppState.instance.currentLang);
     }
 
     [Fact]

@@ -59,15 +59,15 @@ public class ViewTests : HostTest
     }
 
     [Fact]
-    public void AMissingViewIsReportedAndAFadedOneWaitsForTheFader()
+    public void AMissingViewIsReportedAndUndoneAndAFadedOneWaitsForTheFader()
     {
         var container = UIScene();
         Listen();
         var missing = OpenButton(uri: "UI/none");
         Host.Tap(Screen(0f, -3f));
         Assert.Contains("ShowUIView DummyView False", _events);
+        Assert.False(AppState.instance.isShowUIView);
         Object.Destroy(missing.gameObject);
-        AppState.instance.uiViewMode = MageAppUIViewMode.none;
         Host.Frame();
 
         var button = OpenButton(fading: true);
@@ -89,6 +89,8 @@ public class ViewTests : HostTest
         Host.Run(0.8f);
         Assert.False(AppState.instance.lockWidgets);
         Assert.Equal(0, container.transform.childCount);
+        Host.Run(2f);
+        Assert.Equal(0f, Object.FindObjectOfType<GUITexture>().color.a);
     }
 
     [Fact]

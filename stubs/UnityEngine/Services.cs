@@ -187,7 +187,7 @@ namespace UnityEngine
         public static bool quitRequested { get; internal set; }
 
         public static void OpenURL(string url) { openedUrls.Add(url); Host.Write("Application.OpenURL: " + url); }
-        public static void Quit() { quitRequested = true; Host.Write("Application.Quit"); }
+        public static void Quit() { quitRequested = true; PlayerPrefs.Save(); Host.Write("Application.Quit"); }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }

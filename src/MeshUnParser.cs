@@ -212,7 +212,7 @@ public static class MeshUnParser
         byte gradBits = (meshPartType == 1 || meshPartType == 2) ? bytes[bIndex++] : (byte)0;
         int[] uv_arr = (meshPartType == 1 || meshPartType == 2) ? UnpackBits(bytes, gradBits, (localPartCount * gradBits + 7) / 8) : null;
         Vector2[] uvs = (meshPartType == 1 || meshPartType == 2) ? new Vector2[localVertexCount] : null;
-        Vector2[] lv2 = meshPartType == 2 ? new Vector2[localVertexCount] : null;
+        Vector2[] lv2 = (meshPartType == 1 || meshPartType == 2) ? new Vector2[localVertexCount] : null;
         BoneWeight[] boneWeights = !containsBoneWeights ? null : new BoneWeight[localVertexCount];
 
         int currV = 0;

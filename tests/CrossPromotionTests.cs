@@ -12,7 +12,7 @@ public class CrossPromotionTests : HostTest
 
     // Promo bundles with blank art: an icon 200 wide between its bound anchors, a banner with its
     // app-link button.
-    static void ServeBundles(string tag, string icoCode, string lang = "en")
+    static void ServeBundles(string tag, string icoCode, string lang = "en", string bannerPart = "")
     {
         Serve(Bundles + tag + "-ico-" + icoCode + "-" + lang + ".unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": [{\"name\": \"CTRL\", \"children\": ["
             + "{\"name\": \"Bounds\", \"children\": [{\"name\": \"left_top\", \"position\": [-100, 100, 0]}, {\"name\": \"right_bottom\", \"position\": [100, -100, 0]}]},"
@@ -20,16 +20,16 @@ public class CrossPromotionTests : HostTest
         Serve(Bundles + tag + "-banner-1-" + lang + ".unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": ["
             + "{\"name\": \"CTRL\", \"children\": [{\"name\": \"art\", \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [1000, 600]}}}, {\"type\": \"MeshRenderer\"}]}]},"
             + "{\"name\": \"button_open_app_link\", \"position\": [0, -250, 0], \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [300, 100]}}}, {\"type\": \"MeshRenderer\"}]},"
-            + "{\"name\": \"close_comp\", \"position\": [450, 250, -1], \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [80, 80, 1]}}]}]}}}");
+            + "{\"name\": \"close_comp\", \"position\": [450, 250, -1], \"components\": [{\"type\": \"BoxCollider\", \"fields\": {\"size\": [80, 80, 1]}}]}" + bannerPart + "]}}}");
     }
 
-    static List<PromoIconCopy> LoadIcons(int count, bool bannerOfColors = true, string remote = "")
+    static List<PromoIconCopy> LoadIcons(int count, bool bannerOfColors = true, string remote = "", string bannerPart = "")
     {
         RemoteSettingsFile("{" + IconRemoteSettings + remote + "}");
         UIScene().transform.parent.GetComponent<Camera>().orthographicSize = 384f;
         OpenUIViewPromo.lockPromoTouches = false;
         ServeBundles("colors", "2");
-        ServeBundles("puzzle", "1");
+        ServeBundles("puzzle", "1", bannerPart: bannerPart);
         if (!bannerOfColors) System.IO.File.Delete(System.IO.Path.Combine(StorageRoot, Bundles + "colors-banner-1-en.unity3d"));
         var manager = CrossManager.instance;
         int banners = bannerOfColors ? count : count - 1;
@@ -152,10 +152,11 @@ public class CrossPromotionTests : HostTest
     }
 
     [Fact]
-    public void ANewLanguagesIconsLoadAfterItsDelay()
+    public void ANewLanguagesIconsLoadAfterItsDelayOrTheSettingsWhenItIsBad()
     {
-        LoadIcons(2, remote: ", \"cp_langLoadingDelays_google\": \"de=2\"");
+        LoadIcons(2, remote: ", \"cp_langLoadingDelays_google\": \"de=2, ru=later\"");
         ServeBundles("puzzle", "1", "de");
+        ServeBundles("puzzle", "1", "ru");
         var manager = CrossManager.instance;
         manager.RemoveAllActiveIcons();
         AppState.instance.currentLang = MageAppUILang.de;
@@ -165,6 +166,12 @@ public class CrossPromotionTests : HostTest
         Host.Run(0.6f);
         RunUntil(() => Object.FindObjectsOfType<PromoIconOriginal>().Any(o => o.language == MageAppUILang.de && o.isReady));
         Assert.Equal(new[] { "puzzle" }, manager.GetIconCopiesForCurrentLanguage().Select(c => c.appTag));
+
+        manager.RemoveAllActiveIcons();
+        AppState.instance.currentLang = MageAppUILang.ru;
+        manager.ChangedLanguage();
+        for (int i = 0; i < 120; i++) { Host.Frame(); System.Threading.Thread.Sleep(5); }
+        Assert.Empty(manager.GetIconCopiesForCurrentLanguage());
     }
 
     [Fact]
@@ -213,5 +220,19 @@ public class CrossPromotionTests : HostTest
         Assert.InRange(box.size.y, 0f, 2f * cam.orthographicSize);
         Assert.InRange(box.min.x, -cam.orthographicSize * cam.aspect - 0.01f, box.max.x);
         Assert.InRange(box.max.x, box.min.x, cam.orthographicSize * cam.aspect + 0.01f);
+    }
+
+    [Fact]
+    public void AShownCustomBannerCoversTheScreenAndPlacesItsCloseButton()
+    {
+        var copy = LoadIcons(2, bannerPart: ", {\"name\": \"lockScreen\", \"components\": [{\"type\": \"MeshFilter\", \"fields\": {\"sharedMesh\": {\"quad\": [100, 100]}}}, {\"type\": \"MeshRenderer\"}, {\"type\": \"RENNOVIA.Services.CrossPromotion.AdaptToScreenSize\"}]}")[1];
+        copy.banner.ShowCustomBanner();
+        var banner = Object.FindObjectOfType<PromoBannerCopy>();
+        var size = banner.transform.Find("lockScreen").GetComponent<Renderer>().bounds.size;
+        Assert.Equal(1074f, size.x, 1);
+        Assert.Equal(818f, size.y, 1);
+        var close = banner.GetComponentInChildren<PromoBannerCloseBtn>().transform;
+        Assert.NotEqual(Vector3.one, close.localScale);
+        Assert.True(close.position.x < -300f && close.position.y > 100f);
     }
 }

@@ -45,6 +45,32 @@ public class IAPTests : HostTest
     }
 
     [Fact]
+    public void TheIAPViewsControlsRestoreBuyAndCloseIt()
+    {
+        var container = UIScene();
+        var done = new List<string>();
+        Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", (a, p, ok, f) => done.Add(a + " " + ok));
+        IAPProxyController.instance.ToString();
+        var getFull = Inactive<GetFullBtn>("button_GetFull");
+        getFull.transform.position = new Vector3(0f, -3f, 5f);
+        getFull.gameObject.AddComponent<BoxCollider>();
+        getFull.gameObject.SetActive(true);
+        Host.Tap(Screen(0f, -3f));
+        Assert.True(AppState.instance.isShowInAppUIView);
+
+        Host.Tap(Screen(-4f, -3.5f));
+        Assert.Equal(new[] { "Restore True" }, done);
+        Host.Tap(Screen(0f, -1f));
+        Assert.False(InAppProducts.instance.GetUnlock("AllPack"));
+        Host.Tap(Screen(5f, 3.5f));
+        Host.Run(0.25f);
+        Assert.Equal(0, container.transform.childCount);
+        Assert.False(AppState.instance.isShowUIView);
+        Host.Tap(Screen(0f, -3f));
+        Assert.Equal(1, container.transform.childCount);
+    }
+
+    [Fact]
     public void AFreeBuildWithTheFullVersionInstalledOffersItInstead()
     {
         var container = UIScene();

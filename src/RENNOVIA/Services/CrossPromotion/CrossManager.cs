@@ -119,7 +119,7 @@ namespace RENNOVIA.Services.CrossPromotion
 
     /// <summary>
     /// Loads the icons of the new UI language after its delay: the remote setting's seconds for
-    /// that language (langLoadingDelaysKey, "en=5, de=10"), else promo.loadNewLangDelay.
+    /// that language (langLoadingDelaysKey, "en=5, de=10") when it parses, else promo.loadNewLangDelay.
     /// </summary>
     public void ChangedLanguage()
     {
@@ -135,9 +135,11 @@ namespace RENNOVIA.Services.CrossPromotion
 
       float delay = AppSettings.instance.promo.loadNewLangDelay;
       string remoteDelay;
-      if (CPRemoteSettings.ParseRemoteSettingsString(CPRemoteSettings.langLoadingDelaysKey).TryGetValue(lang.ConvertToString(), out remoteDelay))
+      float parsedDelay;
+      if (CPRemoteSettings.ParseRemoteSettingsString(CPRemoteSettings.langLoadingDelaysKey).TryGetValue(lang.ConvertToString(), out remoteDelay)
+        && float.TryParse(remoteDelay, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsedDelay))
       {
-        float.TryParse(remoteDelay, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out delay);
+        delay = parsedDelay;
       }
       StartCoroutine(MgCoroutineHelper.WaitThenCallback(delay, () => {
         if (_lang == lang) _loader.RunDownloader(lang, numberOfPlaces);

@@ -69,6 +69,8 @@ namespace RENNOVIA.Services.CrossPromotion
 		
 			// Activated only after Activate has placed and parented it.
 			copyObj.SetActive(true);
+			// Fitted again now that its parts can be found.
+			copyComp.Refresh();
 		
 			return copyComp;
 		}

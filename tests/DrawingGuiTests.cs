@@ -17,6 +17,7 @@ public class DrawingGuiTests : HostTest
         ScenarioStages.Stage_Draw.OnLevelWasLoaded();
         new GameObject("MainSceneObject");
         new GameObject("settings").AddComponent<ContourAnalyzisSettings>();
+        new GameObject("voices").AddComponent<AudioBundle>();
         var gui = new GameObject("gui").AddComponent<SpriteGUIController>();
         for (int i = 0; i < Names.Length; i++)
         {
@@ -45,7 +46,7 @@ public class DrawingGuiTests : HostTest
     static Color32 Marker { get { return ContourAnalyzisSettings.Instance.MarkerColor; } }
 
     [Fact]
-    public void AColourComesFromItsWidgetNameAndTheEraserFromItsOwn()
+    public void AColourComesFromItsWidgetNameAndTheEraserFromItsOwnAndTheColourIsNamed()
     {
         GuiScene();
         TapWidget(0);
@@ -56,6 +57,8 @@ public class DrawingGuiTests : HostTest
         Assert.Equal(1f, GameObject.Find(Names[1]).GetComponent<WidgetWobbleReaction>().ExtraScale.x, 2);
         TapWidget(3);
         Assert.True(ContourAnalyzisSettings.Instance.MarkerIsEraser);
+        TapWidget(2);
+        Assert.Contains("Audio: play GREEN", Host.Log);
     }
 
     [Fact]

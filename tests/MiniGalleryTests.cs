@@ -44,11 +44,11 @@ public class MiniGalleryTests : HostTest
 
     static string Character(MiniGalleryController g) { return g.ActiveItem.GetComponentInChildren<MiniItemController>().name; }
 
-    static void Drag(float dx)
+    static void Drag(float dx, int frames = 30)
     {
         Host.TouchDown(0, new Vector2(512f, 384f));
         Host.Frame();
-        for (int i = 1; i <= 8; i++) { Host.TouchMove(0, new Vector2(512f + dx * i / 8f, 384f)); Host.Frame(); }
+        for (int i = 1; i <= frames; i++) { Host.TouchMove(0, new Vector2(512f + dx * i / frames, 384f)); Host.Frame(); }
         Host.TouchUp(0);
         Host.Frame();
         Host.Run(0.7f);
@@ -71,6 +71,21 @@ public class MiniGalleryTests : HostTest
         Assert.Contains(-640f, near);
         Assert.Contains(640f, near);
         Assert.Equal(10, near.Distinct().Count());
+    }
+
+    [Fact]
+    public void ASlowDragMovesOneBoxAndAFastFlickSeveral()
+    {
+        var g = Gallery();
+        Host.Run(4.1f);
+        var moves = new List<float>();
+        foreach (var frames in new[] { 30, 8 })
+        {
+            float x = g.transform.localPosition.x;
+            Drag(-360f, frames);
+            moves.Add(Mathf.Round((g.transform.localPosition.x - x) / 640f));
+        }
+        Assert.Equal(new[] { -1f, -3f }, moves);
     }
 
     [Fact]

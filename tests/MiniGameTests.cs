@@ -122,10 +122,9 @@ public class MiniGameTests : HostTest
     }
 
     [Fact]
-    public void TheHandShowsTouchThenButtonPressInTurnForAJumper()
+    public void TheManagerMakesTheButtonsAndTheHandShowsTouchThenButtonPressInTurnUntilTheFirstTouch()
     {
         var mg = Buttons();
-        mg.CreateBtn("", 2);
         var data = Inactive<CharacterData>("jumper");
         data.category = ECategory.JUMPING;
         data.buttonContainer = mg.transform;
@@ -133,8 +132,10 @@ public class MiniGameTests : HostTest
         helper.hand = new GameObject("hand");
         helper.hand.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { color = new Color(1f, 1f, 1f, 0f) };
         helper.delayTime = 0.5f;
+        data.gameObject.AddComponent<MiniGameManager>().btnNum = 2;
         data.gameObject.SetActive(true);
-        helper.InitHand();
+        Host.Frame();
+        Assert.Equal(2, mg._instBtns.Count);
         var hand = helper.hand.GetComponent<Renderer>().material;
 
         Host.Run(0.4f);
@@ -149,7 +150,8 @@ public class MiniGameTests : HostTest
         Host.Run(1.5f);
         Assert.DoesNotContain(mg._instBtns, b => b.transform.Find("btn_play_act").gameObject.activeSelf);
 
-        helper.StopHand();
+        Host.TouchDown(0, Screen(3f, 0f));
+        Host.Frame();
         Assert.Equal(0f, hand.color.a);
         Assert.Equal(0.8f, helper.delayTime, 3);
     }

@@ -180,23 +180,25 @@ public class TKAnyTouchRecognizer : TKAbstractGestureRecognizer
     }
 }
 
-// One finger moving at least minimumDistanceCm in an allowed direction within timeToSwipe seconds;
-// recognized when it lifts, with its speed in cm per second.
+// One finger moving at least minimumDistanceCm in an allowed direction, straying at most
+// allowedVarianceCm across it, within timeToSwipe seconds; recognized while it moves, with its speed
+// in cm per second.
 public class TKSwipeRecognizer : TKAbstractGestureRecognizer
 {
+    const float timeToSwipe = 0.5f;
     public event Action<TKSwipeRecognizer> gestureRecognizedEvent;
     public TKSwipeDirection completedSwipeDirection;
     public float swipeVelocity;
     readonly TKSwipeDirection _direction;
-    readonly float _minimumDistanceCm, _timeToSwipe;
+    readonly float _minimumDistanceCm, _allowedVarianceCm;
     float _startTime;
     Vector2 _startPoint;
 
-    public TKSwipeRecognizer(TKSwipeDirection direction, float minimumDistanceCm = 2f, float timeToSwipe = 0.5f)
+    public TKSwipeRecognizer(TKSwipeDirection direction, float minimumDistanceCm = 2f, float allowedVarianceCm = 1.5f)
     {
         _direction = direction;
         _minimumDistanceCm = minimumDistanceCm;
-        _timeToSwipe = timeToSwipe;
+        _allowedVarianceCm = allowedVarianceCm;
     }
 
     protected override void TouchBegan(Touch touch)
@@ -207,20 +209,26 @@ public class TKSwipeRecognizer : TKAbstractGestureRecognizer
         _startPoint = touch.position;
     }
 
-    protected override void TouchEnded()
+    protected override void TouchMoved()
     {
-        if (_trackingTouches.Count > 1) return;
-        var move = touchLocation() - _startPoint;
-        float cm = move.magnitude / PixelsPerCm, time = Mathf.Max(Time.time - _startTime, Time.deltaTime);
+        if (state != TKGestureRecognizerState.Began) return;
+        var move = (touchLocation() - _startPoint) / PixelsPerCm;
+        float along = Mathf.Max(Mathf.Abs(move.x), Mathf.Abs(move.y)), across = Mathf.Min(Mathf.Abs(move.x), Mathf.Abs(move.y));
+        float time = Mathf.Max(Time.time - _startTime, Time.deltaTime);
         var direction = Mathf.Abs(move.x) >= Mathf.Abs(move.y) ? (move.x < 0f ? TKSwipeDirection.Left : TKSwipeDirection.Right) : (move.y < 0f ? TKSwipeDirection.Down : TKSwipeDirection.Up);
-        if (state == TKGestureRecognizerState.Began && cm >= _minimumDistanceCm && time <= _timeToSwipe && (_direction & direction) != 0)
+        if (across > _allowedVarianceCm || time > timeToSwipe) state = TKGestureRecognizerState.FailedOrEnded;
+        else if (along >= _minimumDistanceCm && (_direction & direction) != 0)
         {
             completedSwipeDirection = direction;
-            swipeVelocity = cm / time;
+            swipeVelocity = along / time;
             state = TKGestureRecognizerState.Recognized;
             gestureRecognizedEvent?.Invoke(this);
         }
-        state = TKGestureRecognizerState.Possible;
+    }
+
+    protected override void TouchEnded()
+    {
+        if (_trackingTouches.Count <= 1) state = TKGestureRecognizerState.Possible;
     }
 }
 

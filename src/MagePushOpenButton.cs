@@ -8,32 +8,32 @@ using ZalteRex.Services.Push;
 /// </summary>
 public class MagePushOpenButton : ButtonWidget
 {
-  public bool inProcess;
+	public bool inProcess;
 
-  protected override bool DoBreakTouch()
-  {
-    return inProcess;
-  }
+	protected override bool DoBreakTouch()
+	{
+		return inProcess;
+	}
 
-  protected override void DoTouch()
-  {
-    inProcess = true;
+	protected override void DoTouch()
+	{
+		inProcess = true;
 
-    string bundleID = MgCommonUtils.IsAppInstalled(PushNotificationState.paidAppID) ? PushNotificationState.paidAppID : PushNotificationState.appID;
-    GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(OneSignalPushController.eventPushName, new Dictionary<string, object> {
-      {"bundleID", bundleID},
-      {"state", "banner_open"}
-    });
+		string bundleID = MgCommonUtils.IsAppInstalled(PushNotificationState.paidAppID) ? PushNotificationState.paidAppID : PushNotificationState.appID;
+		GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent(OneSignalPushController.eventPushName, new Dictionary<string, object> {
+			{"bundleID", bundleID},
+			{"state", "banner_open"}
+		});
 
-    if (MgCommonUtils.IsAppInstalled(bundleID))
-    {
-      SysUtilsProxy.OpenApp(MgCommonUtils.GetAppLocalUri(bundleID), false);
-    }
-    else
-    {
-      MgCommonUtils.GetAppInStore(bundleID, MageAppReferalsSource.Other);
-    }
+		if (MgCommonUtils.IsAppInstalled(bundleID))
+		{
+			SysUtilsProxy.OpenApp(MgCommonUtils.GetAppLocalUri(bundleID), false);
+		}
+		else
+		{
+			MgCommonUtils.GetAppInStore(bundleID, MageAppReferalsSource.Other);
+		}
 
-    GlobalSingletonBehaviour<AppState>.instance.LoadScene(0);
-  }
+		GlobalSingletonBehaviour<AppState>.instance.LoadScene(0);
+	}
 }

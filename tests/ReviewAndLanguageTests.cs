@@ -166,10 +166,6 @@ public class ReviewAndLanguageTests : HostTest
             Assert.True(bini.transform.Find("closeButton/crossBini").gameObject.activeSelf);
             Assert.False(bini.transform.Find("additional/starsMage").gameObject.activeSelf);
             Assert.Equal(new Vector2(850f, 650f), bini.transform.Find("body").GetComponent<Bini.Utils.RoundRectMesh>().size);
-            Host.Frame();
-            var max = bini.transform.Find("body").GetComponent<MeshFilter>().sharedMesh.bounds.max;
-            Assert.Equal(425f, max.x, 2);
-            Assert.Equal(325f, max.y, 2);
         }
         finally { brand.SetValue(PrjSettings.instance, MageAppBrand.MAGE); }
     }

@@ -70,11 +70,9 @@ namespace StorageServer
                 else if (args[i] == "--port") port = int.Parse(args[i + 1]);
             }
             if (root == null) { Console.Error.WriteLine("usage: --root FOLDER [--port 8080]"); return 2; }
-            using (var server = new FileServer(root, port))
-            {
-                Console.WriteLine("serving " + Path.GetFullPath(root) + " at " + server.Url + "; Enter stops");
-                Console.ReadLine();
-            }
+            var server = new FileServer(root, port);
+            Console.WriteLine("serving " + Path.GetFullPath(root) + " at " + server.Url + " until stopped");
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             return 0;
         }
     }

@@ -394,7 +394,7 @@ namespace UnityEngine
                     if (c is IFrameTicked t && ((Behaviour)c).m_Enabled && !c.m_Destroyed) t.Tick(Time.deltaTime);
             foreach (var mb in LiveBehaviours()) if (mb.m_Started && Live(mb)) SendMessage(mb, "LateUpdate", null);
             foreach (var cam in Object.FindObjectsOfType<Camera>())
-                if (cam.enabled) foreach (var mb in cam.GetComponents<MonoBehaviour>()) if (Live(mb)) SendMessage(mb, "OnPostRender", null);
+                if (cam.enabled) foreach (var mb in cam.GetComponents<MonoBehaviour>()) if (mb.m_Started && Live(mb)) SendMessage(mb, "OnPostRender", null);
             RunCoroutines(true);
             EndOfFrame();
         }

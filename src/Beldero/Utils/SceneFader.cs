@@ -11,7 +11,6 @@ namespace Beldero.Utils
   public class SceneFader : MonoBehaviour
   {
     public float fadeTime = 0.5f;
-    public Color fadeColor = Color.black;
 
     public float alpha { get; private set; }
 

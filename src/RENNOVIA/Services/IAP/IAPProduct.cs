@@ -10,6 +10,5 @@ namespace RENNOVIA.Services.IAP
   {
     public string name;
     public string productId;
-    public bool consumable;
   }
 }

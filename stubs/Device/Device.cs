@@ -16,13 +16,11 @@ namespace DeviceStandIn
         public static readonly List<string> OpenedApps = new List<string>();
         public static readonly List<string> OpenedStorePages = new List<string>();
         public static readonly List<string> ReviewRequests = new List<string>();
-        // Messages other apps sent to this one, by action, and those this one sent.
+        // Messages other apps sent to this one, by action.
         public static readonly Dictionary<string, List<string>> Inbox = new Dictionary<string, List<string>>();
-        public static readonly List<string> SentMessages = new List<string>();
 
         public static void SendMessage(string action, string message)
         {
-            SentMessages.Add(action + ": " + message);
             UnityEngine.Host.Write("Device: message " + action + ": " + message);
         }
 
@@ -57,7 +55,6 @@ namespace DeviceStandIn
             OpenedStorePages.Clear();
             ReviewRequests.Clear();
             Inbox.Clear();
-            SentMessages.Clear();
             Dpi = 160f;
             ScreenSizeInches = 5f;
             IsTV = false;

@@ -121,7 +121,6 @@ public class TKPanRecognizer : TKAbstractGestureRecognizer
 
     public TKPanRecognizer(float minPanDistanceCm = 0.5f) { _minPanDistanceCm = minPanDistanceCm; }
 
-    public float deltaTranslationCm { get { return deltaTranslation.magnitude / PixelsPerCm; } }
 
     protected override void TouchBegan(Touch touch)
     {

@@ -33,7 +33,6 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { m_Seconds = time; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     // Waits while keepWaiting is true; runs as a nested routine that is checked once a frame.
     public abstract class CustomYieldInstruction : IEnumerator
@@ -61,9 +60,6 @@ namespace UnityEngine
     {
         internal Func<bool> m_IsDone = () => true;
         public bool isDone { get { return m_IsDone(); } }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
-        public int priority;
     }
 
     internal static class Engine
@@ -106,7 +102,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool HasMethod(object target, string name) { return Methods(target.GetType(), name).Length > 0; }
 
         // Calls a message by name, whatever its access; returns what it returned (null when absent).
         internal static object Invoke(object target, string name, object[] args)

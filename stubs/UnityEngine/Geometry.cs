@@ -21,8 +21,6 @@ public struct Color
     public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
     public static Color grey => gray;
     public static Color clear => new Color(0, 0, 0, 0);
-    public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-    public float maxColorComponent => Math.Max(r, Math.Max(g, b));
     public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));
     public static Color LerpUnclamped(Color x, Color y, float t) => Vector4.LerpUnclamped(x, y, t);
     public static Color operator +(Color x, Color y) => (Vector4)x + (Vector4)y;
@@ -62,7 +60,6 @@ public struct Rect
     public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_W = width; m_H = height; }
     public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
     public static Rect zero => new Rect(0, 0, 0, 0);
-    public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
     public void Set(float x, float y, float width, float height) { m_X = x; m_Y = y; m_W = width; m_H = height; }
     public float x { get => m_X; set => m_X = value; }
     public float y { get => m_Y; set => m_Y = value; }
@@ -99,10 +96,7 @@ public struct Bounds
     public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
     public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
     public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
-    public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-    public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
     public bool Contains(Vector3 p) => ClosestPoint(p).Equals(p);
-    public bool Intersects(Bounds b) { Vector3 lo = min, hi = max, blo = b.min, bhi = b.max; return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z; }
     public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
     public bool IntersectRay(Ray ray, out float distance)
     {
@@ -122,7 +116,6 @@ public struct Bounds
         return true;
     }
     public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
-    public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
     public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
     public static bool operator !=(Bounds a, Bounds b) => !(a == b);
     public override bool Equals(object o) => o is Bounds q && m_Center.Equals(q.m_Center) && m_Extents.Equals(q.m_Extents);
@@ -147,5 +140,4 @@ public static class Random
     public static float value => (float)(rng.Next() / (double)(int.MaxValue - 1));
     public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min == max ? min : max + 1 + rng.Next(min - max);
     public static float Range(float min, float max) => min + (max - min) * value;
-    public static Vector2 insideUnitCircle { get { Vector2 p; do p = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (p.sqrMagnitude > 1f); return p; } }
 }

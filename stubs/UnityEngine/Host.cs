@@ -39,7 +39,6 @@ namespace UnityEngine
             GL.Lines.Clear();
             UnityEngine.SceneManagement.SceneManager.s_Active = 0;
             Application.persistentDataPath = dataDir;
-            Application.openedUrls.Clear();
             Application.quitRequested = false;
             Application.targetFrameRate = -1;
             Directory.CreateDirectory(dataDir);

@@ -27,13 +27,9 @@ public struct Vector2
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
     public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
-    public static Vector2 MoveTowards(Vector2 cur, Vector2 target, float maxDelta) => Vector3.MoveTowards(cur, target, maxDelta);
-    public static Vector2 ClampMagnitude(Vector2 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
     public static float Angle(Vector2 from, Vector2 to) => Vector3.Angle(from, to);
-    public static float SignedAngle(Vector2 from, Vector2 to) => Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
     public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y));
     public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-    public static Vector2 Reflect(Vector2 d, Vector2 n) => -2f * Dot(n, d) * n + d;
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -65,7 +61,6 @@ public struct Vector3
     public static Vector3 left => new Vector3(-1, 0, 0);
     public static Vector3 right => new Vector3(1, 0, 0);
     public static Vector3 forward => new Vector3(0, 0, 1);
-    public static Vector3 back => new Vector3(0, 0, -1);
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized { get { var v = this; v.Normalize(); return v; } }
@@ -78,17 +73,10 @@ public struct Vector3
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-    public static Vector3 MoveTowards(Vector3 cur, Vector3 target, float maxDelta)
-    { Vector3 d = target - cur; float sq = d.sqrMagnitude; return sq == 0 || (maxDelta >= 0 && sq <= maxDelta * maxDelta) ? target : cur + d / MathF.Sqrt(sq) * maxDelta; }
-    public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
     public static float Angle(Vector3 from, Vector3 to)
     { float den = MathF.Sqrt(from.sqrMagnitude * to.sqrMagnitude); return den < 1e-15f ? 0f : MathF.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg; }
-    public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) => Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
     public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
     public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
-    public static Vector3 Project(Vector3 v, Vector3 n) { float sq = Dot(n, n); return sq < Mathf.Epsilon ? zero : n * (Dot(v, n) / sq); }
-    public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
-    public static Vector3 Reflect(Vector3 d, Vector3 n) => -2f * Dot(n, d) * n + d;
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -179,35 +167,11 @@ public struct Quaternion
         if (m11 > m22) { s = MathF.Sqrt(1 + m11 - m00 - m22) * 2; return new Quaternion((m01 + m10) / s, s / 4, (m12 + m21) / s, (m02 - m20) / s).normalized; }
         s = MathF.Sqrt(1 + m22 - m00 - m11) * 2; return new Quaternion((m02 + m20) / s, (m12 + m21) / s, s / 4, (m10 - m01) / s).normalized;
     }
-    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-    public static Quaternion LookRotation(Vector3 forward, Vector3 up)
-    {
-        if (forward.sqrMagnitude < 1e-12f) return identity;
-        Vector3 f = forward.normalized, r = Vector3.Cross(up, f);
-        if (r.sqrMagnitude < 1e-12f) r = Vector3.Cross(Math.Abs(f.x) < 0.9f ? Vector3.right : Vector3.forward, f);
-        r = r.normalized; Vector3 u = Vector3.Cross(f, r);
-        return FromBasis(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
-    }
-    public static Quaternion FromToRotation(Vector3 from, Vector3 to)
-    {
-        Vector3 a = from.normalized, b = to.normalized; float d = Vector3.Dot(a, b);
-        if (d >= 1f - 1e-6f) return identity;
-        if (d <= -1f + 1e-6f) { Vector3 ax = Vector3.Cross(Vector3.right, a); if (ax.sqrMagnitude < 1e-6f) ax = Vector3.Cross(Vector3.up, a); return AngleAxis(180f, ax); }
-        Vector3 c = Vector3.Cross(a, b); return new Quaternion(c.x, c.y, c.z, 1f + d).normalized;
-    }
     public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
     {
         float s = Dot(a, b) < 0 ? -1f : 1f, u = 1f - t;
         return new Quaternion(a.x * u + b.x * s * t, a.y * u + b.y * s * t, a.z * u + b.z * s * t, a.w * u + b.w * s * t).normalized;
-    }
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-    public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-    {
-        float d = Dot(a, b); if (d < 0) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-        if (d > 0.9995f) return LerpUnclamped(a, b, t);
-        double th = Math.Acos(d), sn = Math.Sin(th); float wa = (float)(Math.Sin((1 - t) * th) / sn), wb = (float)(Math.Sin(t * th) / sn);
-        return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb).normalized;
     }
     public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
         a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -234,9 +198,6 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
     public static Matrix4x4 zero => new Matrix4x4();
     public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
     public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
-    public Vector4 GetRow(int r) => new Vector4(this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
-    public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
-    public void SetRow(int r, Vector4 v) { this[r, 0] = v.x; this[r, 1] = v.y; this[r, 2] = v.z; this[r, 3] = v.w; }
     public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
     {
         var m = new Matrix4x4();
@@ -246,12 +207,10 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
     public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
         m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w, m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
         m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w, m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-    public Vector3 MultiplyPoint(Vector3 p) { Vector4 r = this * new Vector4(p.x, p.y, p.z, 1); return new Vector3(r.x, r.y, r.z) / r.w; }
     public Vector3 MultiplyPoint3x4(Vector3 p) => this * new Vector4(p.x, p.y, p.z, 1);
     public Vector3 MultiplyVector(Vector3 v) => this * new Vector4(v.x, v.y, v.z, 0);
     public static Matrix4x4 Translate(Vector3 v) { var m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
     public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1 };
-    public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
     public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
     {
         float x = q.x, y = q.y, z = q.z, w = q.w;
@@ -268,8 +227,6 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
             return Quaternion.FromBasis(a.x, b.x, c.x, a.y, b.y, c.y, a.z, b.z, c.z);
         }
     }
-    public bool isIdentity => this == identity;
-    public Matrix4x4 transpose { get { var m = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[c, r] = this[r, c]; return m; } }
     public Matrix4x4 inverse
     {
         get
@@ -300,17 +257,14 @@ public static class Mathf
 {
     internal static int Chk(int i, int n) => (uint)i < (uint)n ? i : throw new IndexOutOfRangeException("Invalid index!");
     public const float PI = (float)Math.PI;
-    public const float Infinity = float.PositiveInfinity;
     public const float NegativeInfinity = float.NegativeInfinity;
     public static readonly float Epsilon = float.Epsilon;
     public const float Deg2Rad = PI * 2f / 360f;
     public const float Rad2Deg = 360f / (PI * 2f);
     public static float Sin(float f) => MathF.Sin(f);
     public static float Cos(float f) => MathF.Cos(f);
-    public static float Tan(float f) => MathF.Tan(f);
     public static float Asin(float f) => MathF.Asin(f);
     public static float Acos(float f) => MathF.Acos(f);
-    public static float Atan(float f) => MathF.Atan(f);
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float Sqrt(float f) => MathF.Sqrt(f);
     public static float Abs(float f) => Math.Abs(f);
@@ -324,14 +278,11 @@ public static class Mathf
     public static float Max(params float[] v) => v.Length == 0 ? 0 : v.Max();
     public static int Max(params int[] v) => v.Length == 0 ? 0 : v.Max();
     public static float Pow(float f, float p) => MathF.Pow(f, p);
-    public static float Exp(float p) => MathF.Exp(p);
     public static float Log(float f) => MathF.Log(f);
     public static float Log(float f, float p) => MathF.Log(f, p);
-    public static float Log10(float f) => MathF.Log10(f);
     public static float Ceil(float f) => MathF.Ceiling(f);
     public static float Floor(float f) => MathF.Floor(f);
     public static float Round(float f) => MathF.Round(f, MidpointRounding.ToEven);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
     public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
     public static float Sign(float f) => f >= 0f ? 1f : -1f;
@@ -340,14 +291,7 @@ public static class Mathf
     public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-    public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-    public static float MoveTowards(float cur, float target, float maxDelta) => Math.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
     public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
     public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
     public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
-    public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
-    public static float DeltaAngle(float cur, float target) { float d = Repeat(target - cur, 360f); return d > 180f ? d - 360f : d; }
-    public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-    public static bool IsPowerOfTwo(int v) => v > 0 && (v & (v - 1)) == 0;
-    public static int NextPowerOfTwo(int v) { v--; v |= v >> 1; v |= v >> 2; v |= v >> 4; v |= v >> 8; v |= v >> 16; return v + 1; }
 }

@@ -40,11 +40,9 @@ namespace UnityEngine
         public string name;
         public float time;
         public float speed = 1f;
-        public float weight = 1f;
         public bool enabled;
         public WrapMode wrapMode;
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
     }
 
     public class Animation : Behaviour, IEnumerable, IFrameTicked
@@ -70,7 +68,6 @@ namespace UnityEngine
         public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; if (value != null && !States.ContainsKey(value.name)) AddClip(value, value.name); } }
         public AnimationState this[string name] { get { return States.TryGetValue(name, out var s) ? s : null; } }
         public IEnumerator GetEnumerator() { return States.Values.ToList().GetEnumerator(); }
-        public int GetClipCount() { return States.Count; }
         public AnimationClip GetClip(string name) { return this[name]?.clip; }
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -133,7 +130,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool playOnAwake = true;
         public float time;
         bool m_Playing;
 

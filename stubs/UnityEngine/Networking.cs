@@ -64,7 +64,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public bool isDone { get { return m_Task.IsCompleted; } }
         public override bool keepWaiting { get { return !isDone; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? m_Error : null; } }
         public Dictionary<string, string> responseHeaders
         {
@@ -112,7 +111,6 @@ namespace UnityEngine
     public struct Cache
     {
         public string path { get; internal set; }
-        public bool valid { get { return path != null; } }
     }
 
     public static class Caching

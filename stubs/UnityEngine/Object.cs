@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     public enum Space { World, Self }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 
     public class Object
     {
@@ -19,10 +18,8 @@ namespace UnityEngine
         internal bool m_Destroyed;
         internal bool m_PendingDestroy;
         string m_Name = string.Empty;
-        public HideFlags hideFlags;
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public int GetInstanceID() { return m_Id; }
         public override int GetHashCode() { return m_Id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -263,13 +260,11 @@ namespace UnityEngine
                     Engine.SendMessage(mb, value ? "OnEnable" : "OnDisable", null);
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal bool m_Awoken, m_Started;
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -284,13 +279,7 @@ namespace UnityEngine
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.s_Invokes.Exists(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() { return Engine.s_Invokes.Exists(i => i.owner == this); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
@@ -389,7 +378,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-        public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 

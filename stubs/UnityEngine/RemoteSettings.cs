@@ -27,10 +27,7 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values[key] != null; }
-        public static int GetCount() { return Values.Count; }
-        public static string[] GetKeys() { return Values.Properties().Select(p => p.Name).ToArray(); }
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static long GetLong(string key, long defaultValue = 0) { return Get(key, defaultValue); }
         public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static bool GetBool(string key, bool defaultValue = false) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }

@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -20,21 +19,13 @@ namespace UnityEngine
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
         public static float dpi = 160f;
-        public static bool fullScreen = true;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation
-        {
-            get { return s_Width >= s_Height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait; }
-            set { }
-        }
-        public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; fullScreen = fullscreen; }
+        public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; }
     }
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public float depth;
@@ -55,7 +46,6 @@ namespace UnityEngine
         public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
         public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; } set { m_Aspect = value; } }
-        public void ResetAspect() { m_Aspect = -1f; }
 
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {
@@ -178,7 +168,6 @@ namespace UnityEngine
         public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
         public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
         public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
         public void RecalculateBounds()
         {
@@ -187,7 +176,6 @@ namespace UnityEngine
             foreach (var v in m_Vertices) b.Encapsulate(v);
             m_Bounds = b;
         }
-        public void RecalculateNormals() { }
         public void Clear() { m_Vertices = new Vector3[0]; m_Triangles = new int[0]; m_Uv = m_Uv2 = new Vector2[0]; m_Colors = new Color[0]; m_Bounds = new Bounds(); }
 
         internal static Mesh Quad(float w, float h)
@@ -226,7 +214,6 @@ namespace UnityEngine
             get { OwnMaterials(); return m_Materials.FirstOrDefault(); }
             set { m_Materials = new[] { value }; m_Owns = true; }
         }
-        public Material[] materials { get { OwnMaterials(); return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_Owns = true; } }
         void OwnMaterials()
         {
             if (m_Owns) return;
@@ -262,8 +249,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
-        public Transform[] bones = new Transform[0];
-        public Transform rootBone;
         internal override Mesh BoundsMesh { get { return sharedMesh; } }
     }
 
@@ -279,7 +264,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         [SerializeField] internal bool m_Enabled = true;
-        public bool isTrigger;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
         public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
@@ -336,17 +320,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public virtual bool OverlapPoint(Vector2 point) { return false; }
-    }
-
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 offset;
-        public Vector2 size = Vector2.one;
-        public override bool OverlapPoint(Vector2 point)
-        {
-            Vector2 p = transform.InverseTransformPoint(point) - (Vector3)offset;
-            return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f;
-        }
     }
 
     public struct RaycastHit2D

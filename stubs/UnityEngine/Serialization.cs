@@ -256,11 +256,6 @@ namespace UnityEngine
             try { return JsonConvert.DeserializeObject(json, type, Serialization.UnityContract.Settings); }
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            try { JsonConvert.PopulateObject(json, objectToOverwrite, Serialization.UnityContract.Settings); }
-            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
-        }
         public static string ToJson(object obj) { return ToJson(obj, false); }
         public static string ToJson(object obj, bool prettyPrint)
         {

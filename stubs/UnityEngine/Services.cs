@@ -54,7 +54,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get { return position; } }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
@@ -154,7 +153,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Values[key] = value; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -178,19 +176,12 @@ namespace UnityEngine
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "game-data");
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static int targetFrameRate = -1;
         public static NetworkReachability internetReachability { get { return Host.InternetReachability; } }
-        public static bool runInBackground;
-        public static readonly List<string> openedUrls = new List<string>();
         public static bool quitRequested { get; internal set; }
 
-        public static void OpenURL(string url) { openedUrls.Add(url); Host.Write("Application.OpenURL: " + url); }
         public static void Quit() { quitRequested = true; PlayerPrefs.Save(); Host.Write("Application.Quit"); }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -211,16 +202,12 @@ namespace UnityEngine
         public string stringParameter = string.Empty;
         public float floatParameter;
         public int intParameter;
-        public Object objectReferenceParameter;
-        public string functionName = string.Empty;
         public float time;
     }
 
     public class AnimationClip : Object
     {
         public float length;
-        public float frameRate = 60f;
-        public bool legacy = true;
         public WrapMode wrapMode;
     }
 }
@@ -231,10 +218,8 @@ namespace UnityEngine.SceneManagement
     {
         public int buildIndex { get; internal set; }
         public string name { get { return "Scene" + buildIndex; } }
-        public bool isLoaded { get { return true; } }
     }
 
-    public enum LoadSceneMode { Single, Additive }
 
     // Scenes are the host's: loading one clears the scene's roots (not those kept by
     // DontDestroyOnLoad) at the end of the frame and calls Host.SceneLoaded to build the new one.
@@ -243,7 +228,6 @@ namespace UnityEngine.SceneManagement
         internal static int s_Active;
         public static Scene GetActiveScene() { return new Scene { buildIndex = s_Active }; }
         public static void LoadScene(int sceneBuildIndex) { Host.Write("SceneManager.LoadScene: " + sceneBuildIndex); Engine.s_PendingScene = sceneBuildIndex; }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(sceneBuildIndex); }
         internal static void Loaded(int index)
         {
             s_Active = index;

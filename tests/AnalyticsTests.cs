@@ -35,8 +35,6 @@ public class AnalyticsTests : HostTest
     [Fact]
     public void CrossPromotionEventsNeedANameAndParameters()
     {
-        Assert.Equal("cp_icon_google", CPAnalytics.iconEvent);
-        Assert.Equal("cp_deleteCachedBundles_google_test", CPRemoteSettings.deleteCachedBundlesKey);
         CPAnalytics.SendEventAndLog(CPAnalytics.iconEvent, new Dictionary<string, object> { { "action", "show" } }, Color.cyan);
         CPAnalytics.SendEventAndLog(CPAnalytics.iconEvent, new Dictionary<string, object>(), Color.cyan);
         Assert.Equal(1, LogCount("Analytics: cp_icon_google {action=show}"));

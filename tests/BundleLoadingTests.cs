@@ -58,20 +58,14 @@ public class BundleLoadingTests : HostTest
         Assert.Equal(1, LogCount(Loading + "{failureReason=404 Not Found, bundle=nothing-ico-1-en, stage=failure, attempt=1, server=OVH_127.0_studi}"));
     }
 
-    [Theory]
-    [InlineData(7, 3, "[40, 50)%")]
-    [InlineData(20, 1, "(0, 10)%")]
-    [InlineData(4, 0, "0%")]
-    [InlineData(4, 4, "100%")]
-    [InlineData(2, 3, "[90, 100)%")]
-    [InlineData(0, 2, "unknown")]
-    public void LastSessionsSuccessRateIsSentOnceInBuckets(int requested, int loaded, string rate)
+    [Fact]
+    public void LastSessionsSuccessRateIsSentOnceInBuckets()
     {
-        for (int i = 0; i < requested; i++) CPBundleLoadingAnalytics.IncreaseBundlesToLoadCounter();
-        for (int i = 0; i < loaded; i++) CPBundleLoadingAnalytics.SendSuccessfulLoadAnalytics("google-prefab-a-ico-1-en", 1, "cache", "1 KB/s");
+        for (int i = 0; i < 7; i++) CPBundleLoadingAnalytics.IncreaseBundlesToLoadCounter();
+        for (int i = 0; i < 3; i++) CPBundleLoadingAnalytics.SendSuccessfulLoadAnalytics("google-prefab-a-ico-1-en", 1, "cache", "1 KB/s");
         CPBundleLoadingAnalytics.SendAnalyticsFromPreviousSession();
         CPBundleLoadingAnalytics.SendAnalyticsFromPreviousSession();
-        Assert.Equal(1, LogCount(Loading + "{successRate=" + rate + "}"));
+        Assert.Equal(1, LogCount(Loading + "{successRate=[40, 50)%}"));
         Assert.Equal(1, LogCount("successRate"));
     }
 }

@@ -218,8 +218,7 @@ public class CrossPromotionTests : HostTest
         var box = CrossUtils.GetBoundsOfObjectGroupInWorldSpace(banner.gameObject);
         Assert.InRange(box.size.x, 0f, shrink * 2f * cam.orthographicSize * cam.aspect + 0.01f);
         Assert.InRange(box.size.y, 0f, 2f * cam.orthographicSize);
-        Assert.InRange(box.min.x, -cam.orthographicSize * cam.aspect - 0.01f, box.max.x);
-        Assert.InRange(box.max.x, box.min.x, cam.orthographicSize * cam.aspect + 0.01f);
+        Assert.True(box.min.x >= -cam.orthographicSize * cam.aspect - 0.01f && box.max.x <= cam.orthographicSize * cam.aspect + 0.01f);
     }
 
     [Fact]

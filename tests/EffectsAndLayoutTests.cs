@@ -1,3 +1,4 @@
+using System.Linq;
 using Mage.Effects;
 using UnityEngine;
 using Xunit;
@@ -99,6 +100,29 @@ public class EffectsAndLayoutTests : HostTest
         Host.TouchMove(0, new Vector2(100f, 100f));
         Host.Frame();
         Assert.Null(CustomScreen.GetClickObj());
+    }
+
+    [Fact]
+    public void CrossScaleSetsItsScaleAtStartAndMoverJigglesItsChildrenByWholeUnits()
+    {
+        var scaled = Inactive<Rendania_CrossScale>("cross");
+        scaled.localScaleX = 2f;
+        scaled.localScaleY = 3f;
+        scaled.localScaleZ = 1f;
+        scaled.transform.localScale = new Vector3(5f, 5f, 5f);
+        scaled.gameObject.SetActive(true);
+        var child = new GameObject("child").transform;
+        child.SetParent(new GameObject("jiggle").AddComponent<mover>().transform);
+        var moves = new System.Collections.Generic.HashSet<float>();
+        for (int i = 0; i < 30; i++)
+        {
+            var before = child.position;
+            Host.Frame();
+            moves.Add((child.position - before).x);
+            moves.Add((child.position - before).y);
+        }
+        Assert.Equal(new[] { -1f, 0f, 1f }, moves.OrderBy(m => m));
+        Assert.Equal(new Vector3(2f, 3f, 1f), scaled.transform.localScale);
     }
 
     [Fact]

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +9,7 @@ using Xunit;
 /// <summary>
 /// Each test starts from an empty scene; the run keeps one persistent data path and empties it.
 /// </summary>
-public abstract class HostTest
+public abstract class HostTest : System.IDisposable
 {
     protected static readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId);
     // One storage server for the run, over StorageRoot; the storage settings point at it.
@@ -97,4 +99,20 @@ public abstract class HostTest
     }
 
     protected static int LogCount(string part) { return Host.Log.FindAll(l => l.Contains(part)).Count; }
+
+    // The sum gate's answers as shown, and the right one, read from its question ("3+4=?").
+    protected static string[] Answers() { return Object.FindObjectsOfType<TextMeshPro>().Where(t => t.name == "text").Select(t => t.text).ToArray(); }
+
+    protected static int RightAnswer()
+    {
+        var q = Object.FindObjectOfType<ParentalGateControllerUni>().question.GetComponent<TextMeshPro>().text;
+        var parts = q.TrimEnd('=', '?').Split('+', '-');
+        int a = int.Parse(parts[0]), b = int.Parse(parts[1]);
+        return q.Contains("+") ? a + b : a - b;
+    }
+
+    protected static void PassGate() { Host.Tap(Screen(-3f + 3f * System.Array.IndexOf(Answers(), RightAnswer().ToString()), -1f)); }
+
+    // A handler's exception is only logged, as in Unity; no test expects one.
+    public void Dispose() { Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception: ")); }
 }

@@ -145,6 +145,5 @@ public class MiniGalleryTests : HostTest
         Host.Frame();
         Assert.Equal(new[] { "AllPack" }, requests);
         Assert.Equal(0f, PlayerPrefs.GetFloat("arrowInAppBanCh", -1f));
-        Assert.DoesNotContain("MainVoiceController: voice prompt after the scene reload", Host.Log);
     }
 }

@@ -16,16 +16,6 @@ public class ParentalGateTests : HostTest
         Host.Frame();
     }
 
-    static int RightAnswer()
-    {
-        var q = Object.FindObjectOfType<ParentalGateControllerUni>().question.GetComponent<TextMeshPro>().text;
-        var parts = q.TrimEnd('=', '?').Split('+', '-');
-        int a = int.Parse(parts[0]), b = int.Parse(parts[1]);
-        return q.Contains("+") ? a + b : a - b;
-    }
-
-    static string[] Answers() { return Object.FindObjectsOfType<TextMeshPro>().Where(t => t.name == "text").Select(t => t.text).ToArray(); }
-
     [Fact]
     public void TheSumGatePassesOnTheRightNumberAndGoesAway()
     {

@@ -9,15 +9,6 @@ public class ReviewAndLanguageTests : HostTest
 {
     const string StorePage = "market://details?id=com.studio.example.kidsdraw.free";
 
-    static void PassGate()
-    {
-        var q = Object.FindObjectOfType<ParentalGateControllerUni>().question.GetComponent<TextMeshPro>().text;
-        var parts = q.TrimEnd('=', '?').Split('+', '-');
-        int answer = q.Contains("+") ? int.Parse(parts[0]) + int.Parse(parts[1]) : int.Parse(parts[0]) - int.Parse(parts[1]);
-        var texts = Object.FindObjectsOfType<TextMeshPro>().Where(t => t.name == "text").Select(t => t.text).ToList();
-        Host.Tap(Screen(-3f + 3f * texts.IndexOf(answer.ToString()), -1f));
-    }
-
     [Fact]
     public void RatingThroughTheGateStoresItOpensTheStoreClosesAndOutlivesAQuit()
     {

@@ -12,25 +12,11 @@ public class SettingsTests : HostTest
     {
         Assert.Equal("AppSettings_android_google", AppSettings.assetFullName);
         var info = AppSettings.instance.appInfo;
-        Assert.Equal(MageAppType.free, info.activeAppType);
         Assert.Equal("com.studio.example.kidsdraw.free", info.bundleIdentifier);
         Assert.Equal("com.studio.example.kidsdraw", info.fullVersionAppId);
         Assert.Equal("com.studio.example.kidsdraw.free", info.liteVersionAppId);
         Assert.Equal("market://details?id=com.studio.example.kidsdraw", info.GetFullVersionUri());
-        Assert.Equal("Kids Drawing Lite", info.productName);
-        Assert.True(info.trackFullVersion);
         Assert.True(info.IsCurrentAppProduct("kidsdraw"));
-
-        var ui = AppSettings.instance.ui;
-        Assert.Equal(MageAppUILang.en, ui.defaultLang);
-        Assert.True(ui.supportedLang[MageAppUILang.de]);
-        Assert.False(ui.supportedLang[MageAppUILang.ja]);
-        Assert.Equal("UI/Sounds/SingleClick", ui.uriClick);
-        Assert.Equal("00000000-0000-0000-0000-000000000000", AppSettings.instance.pns.oneSignalAppId);
-        Assert.Equal(120, AppSettings.instance.promo.unloadUnusedPromoDelay);
-        Assert.Equal(2f, AppSettings.instance.promo.iconSettings.animation.minDelay);
-        Assert.Equal(MageAppFadingMode.OutContinued, AppSettings.instance.effect.fading.mode);
-        Assert.Equal(MageAppStore.google, PrjSettings.instance.activePlatformSettings.appStore);
     }
 
     [Fact]

@@ -108,6 +108,24 @@ public class ViewTests : HostTest
     }
 
     [Fact]
+    public void TheClearMenuOpensOnlyBehindItsGate()
+    {
+        var container = UIScene();
+        var menu = Inactive<OpenClearMenu>("clearButton");
+        menu.transform.position = new Vector3(0f, -3f, 0f);
+        menu.gameObject.AddComponent<BoxCollider>();
+        menu.modeUIView = MageAppUIViewMode.DummyView;
+        menu.widgetSettings.parentalGate = true;
+        menu.gameObject.SetActive(true);
+        Host.Tap(Screen(0f, -3f));
+        Assert.True(AppState.instance.isShowParentalGate);
+        Assert.Null(GameObject.Find("infoUIViewLite(Clone)"));
+        PassGate();
+        Assert.Equal("infoUIViewLite(Clone)", container.transform.GetChild(0).name);
+        Assert.Contains("Analytics: OpenClearMenu {action=open}", Host.Log);
+    }
+
+    [Fact]
     public void TheExitFormClosesOrQuitsOnItsFirstAnswer()
     {
         UIScene();

@@ -63,7 +63,17 @@ public abstract class TKAbstractGestureRecognizer
     }
 
     protected static float PixelsPerCm { get { return TouchKit.instance.ScreenPixelsPerCm; } }
-    protected abstract void TouchBegan(Touch touch);
+    protected float _startTime;
+    protected Vector2 _startPoint;
+
+    // By default a lone finger begins the gesture, where and when it touches.
+    protected virtual void TouchBegan(Touch touch)
+    {
+        if (_trackingTouches.Count > 1) return;
+        state = TKGestureRecognizerState.Began;
+        _startTime = Time.time;
+        _startPoint = touch.position;
+    }
     protected virtual void TouchMoved() { }
     protected abstract void TouchEnded();
 }
@@ -73,21 +83,11 @@ public class TKTapRecognizer : TKAbstractGestureRecognizer
 {
     public event Action<TKTapRecognizer> gestureRecognizedEvent;
     readonly float _maxDuration, _maxMovementCm;
-    float _startTime;
-    Vector2 _startPoint;
 
     public TKTapRecognizer(float maxDurationForTapConsideration = 0.5f, float maxDeltaMovementForTapConsiderationCm = 1f)
     {
         _maxDuration = maxDurationForTapConsideration;
         _maxMovementCm = maxDeltaMovementForTapConsiderationCm;
-    }
-
-    protected override void TouchBegan(Touch touch)
-    {
-        if (_trackingTouches.Count > 1) return;
-        state = TKGestureRecognizerState.Began;
-        _startTime = Time.time;
-        _startPoint = touch.position;
     }
 
     protected override void TouchMoved()
@@ -117,7 +117,7 @@ public class TKPanRecognizer : TKAbstractGestureRecognizer
     public int maximumNumberOfTouches = 2;
     public Vector2 deltaTranslation;
     readonly float _minPanDistanceCm;
-    Vector2 _startPoint, _previous;
+    Vector2 _previous;
 
     public TKPanRecognizer(float minPanDistanceCm = 0.5f) { _minPanDistanceCm = minPanDistanceCm; }
 
@@ -190,22 +190,12 @@ public class TKSwipeRecognizer : TKAbstractGestureRecognizer
     public float swipeVelocity;
     readonly TKSwipeDirection _direction;
     readonly float _minimumDistanceCm, _allowedVarianceCm;
-    float _startTime;
-    Vector2 _startPoint;
 
     public TKSwipeRecognizer(TKSwipeDirection direction, float minimumDistanceCm = 2f, float allowedVarianceCm = 1.5f)
     {
         _direction = direction;
         _minimumDistanceCm = minimumDistanceCm;
         _allowedVarianceCm = allowedVarianceCm;
-    }
-
-    protected override void TouchBegan(Touch touch)
-    {
-        if (_trackingTouches.Count > 1) return;
-        state = TKGestureRecognizerState.Began;
-        _startTime = Time.time;
-        _startPoint = touch.position;
     }
 
     protected override void TouchMoved()

@@ -31,6 +31,8 @@ public class BundleLoadingTests : HostTest
         Assert.All(prefabs, p => Assert.Same(manager.transform, p.transform.parent));
         Assert.NotNull(prefabs[0].transform.Find("TOUCH_CTRL"));
         Assert.Equal(1, LogCount("stage=success, attempt=1, server=OVH_127.0_studi}"));
+        Assert.Equal("1", StringUtils.GetBundleVersion(name));
+        Assert.Equal("", StringUtils.GetBundleVersion("prefab-game-ico-en"));
 
         Host.Reset(DataDir);
         GameObject cached = null;

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using RENNOVIA.Services.CrossPromotion;
 using UnityEngine;
 using Xunit;
@@ -15,7 +17,7 @@ public class CrossPromotionSettingsTests : HostTest
         Assert.Equal("5", parsed["en"]);
         Assert.Equal("7", parsed["de"]);
         Assert.Empty(CPRemoteSettings.ParseRemoteSettingsString("missing"));
-        Assert.Throws<ArgumentException>(() => CPRemoteSettings.ParseRemoteSettingsString("twice"));
+        Assert.Equal("2", CPRemoteSettings.ParseRemoteSettingsString("twice")["a"]);
 
         bool flag = true;
         Assert.True(CPRemoteSettings.TryParseBool("0", ref flag));
@@ -25,11 +27,22 @@ public class CrossPromotionSettingsTests : HostTest
         Assert.False(CPRemoteSettings.TryParseEnum("collider", ref bounds));
     }
 
+    // Runs the action on a device whose culture is the given one.
+    static void InCulture(string name, Action action)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try { action(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
     [Fact]
     public void IconVisibilityRulesComeFromRemoteSettings()
     {
         RemoteSettingsFile("{" + IconRemoteSettings + "}");
-        CPIconRemoteSettings.ParseAnalyticsKey();
+        // Read once a run: read again here on a device that writes decimals with a comma.
+        typeof(CPIconRemoteSettings).GetField("_parsedAnalyticsKey", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        InCulture("de-DE", CPIconRemoteSettings.ParseAnalyticsKey);
         Assert.Equal(0.6f, CPIconRemoteSettings.visibilityProportion);
         Assert.Equal(0.5f, CPIconRemoteSettings.visibilityMinTime);
         Assert.Equal(CPIconRemoteSettings.BoundsType.Visual, CPIconRemoteSettings.visibilityBoundsType);
@@ -43,7 +56,8 @@ public class CrossPromotionSettingsTests : HostTest
     {
         CPMgLocalPrefs.SetBool(CPMgLocalPrefs.CreateKey("shown"), true);
         CPMgLocalPrefs.SetInt(CPMgLocalPrefs.CreateKey("two"), 2);
-        CPMgLocalPrefs.SetCurrentTimeOffset(CPMgLocalPrefs.CreateKey("opened"));
+        // A device with another calendar still writes the fixed format.
+        InCulture("th-TH", () => CPMgLocalPrefs.SetCurrentTimeOffset(CPMgLocalPrefs.CreateKey("opened")));
         CPMgLocalPrefs.TriggerSaveToFile();
         CPMgLocalPrefs.SetBool(CPMgLocalPrefs.CreateKey("unsaved"), true);
 

@@ -175,6 +175,44 @@ public class CrossPromotionTests : HostTest
     }
 
     [Fact]
+    public void IconsInFlightWhenTheLanguageChangesFinishAndTheLanguageLoadsAgainLater()
+    {
+        RemoteSettingsFile("{" + IconRemoteSettings + ", \"cp_langLoadingDelays_google\": \"de=1000, en=0\", \"cp_bundleRequestDelay_google\": 0}");
+        UIScene().transform.parent.GetComponent<Camera>().orthographicSize = 384f;
+        ServeBundles("puzzle", "1");
+        System.IO.File.Delete(System.IO.Path.Combine(StorageRoot, Bundles + "colors-ico-2-en.unity3d"));
+        var manager = CrossManager.instance;
+        var loader = manager.GetComponent<CrossLoader>();
+        void Switch(MageAppUILang lang)
+        {
+            RunUntil(() => loader.IsLoaderRunning(MageAppUILang.en));
+            AppState.instance.currentLang = lang;
+            manager.ChangedLanguage();
+        }
+        // The colors icon is missing: its download fails, is retried and fails for good after the switch.
+        Switch(MageAppUILang.de);
+        RunUntil(() => LogCount("bundle=colors-ico-2-en, stage=failure, attempt=3") == 1);
+        AppState.instance.currentLang = MageAppUILang.en;
+        manager.ChangedLanguage();
+        // English loads again; the puzzle icon arrives after the next switch and gets its banner.
+        Switch(MageAppUILang.de);
+        RunUntil(() => Object.FindObjectsOfType<PromoIconOriginal>().Any(o => o.appTag == "puzzle" && o.isReady) && Object.FindObjectsOfType<PromoBannerOriginal>().Any(o => o.isReady));
+    }
+
+    [Fact]
+    public void ABannerWithoutItsClipsIsReadyAtOnceAndItsResetCallbackRuns()
+    {
+        var banner = new GameObject("banner").AddComponent<PromoAnimationBehaviour>();
+        Assert.Null(banner.mainAnimation);
+        banner.ConfigureAsync(true, true, 1f, 2f, true);
+        Assert.True(banner.isReady);
+        bool reset = false;
+        banner.Reset(() => reset = true);
+        Host.Frame();
+        Assert.True(reset && banner.isReady);
+    }
+
+    [Fact]
     public void AfterAPurchaseTheInappBannerShowsAndHoldsItsViewMode()
     {
         LoadIcons(2);

@@ -70,7 +70,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				{
 					float minTime = 0f;
 					// minTime is not range-checked, so a negative value is stored as it stands.
-					if (float.TryParse(parsedRemoteSettingsString[argument], out minTime))
+					if (float.TryParse(parsedRemoteSettingsString[argument], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out minTime))
 					{
 						_visibilityMinTime = minTime;
 					}

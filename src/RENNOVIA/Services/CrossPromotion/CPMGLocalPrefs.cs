@@ -193,7 +193,7 @@ namespace RENNOVIA.Services.CrossPromotion
 		public static void SetCurrentTimeOffset(string key, bool logResult = false)
 		{
 			// This format must match what ToUtcDateTime parses in GetTimeOffset.
-			SetString(key, DateTimeOffset.UtcNow.ToString("yyyy.MM.dd HH:mm:ss.fff"), logResult);
+			SetString(key, DateTimeOffset.UtcNow.ToString("yyyy.MM.dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture), logResult);
 		}
 
 		private static bool ConvertIntToBool(int intValue)
@@ -209,12 +209,12 @@ namespace RENNOVIA.Services.CrossPromotion
 
 		private static void LogGetMessage<T>(string key, T value)
 		{
-			Debug.Log("MgLocalPrefs: Get " + typeof(T).Name + " key = '" + key + "', value = '" + value.ToString() + "' at " + Time.time);
+			Debug.Log("MgLocalPrefs: Get " + typeof(T).Name + " key = '" + key + "', value = '" + value + "' at " + Time.time);
 		}
 
 		private static void LogSetMessage<T>(string key, T value)
 		{
-			Debug.Log("MgLocalPrefs: Save " + typeof(T).Name + " to key = '" + key + "', value = '" + value.ToString() + "' at " + Time.time);
+			Debug.Log("MgLocalPrefs: Save " + typeof(T).Name + " to key = '" + key + "', value = '" + value + "' at " + Time.time);
 		}
 	}
 }

@@ -167,9 +167,8 @@ namespace RENNOVIA.Services.CrossPromotion
 					continue;
 				}
 
-				// Add throws on a repeated key, so a remote string naming one key twice fails the
-				// whole parse.
-				result.Add(keyAndValueStrings[0].Replace(" ", string.Empty), keyAndValueStrings[1].Replace(" ", string.Empty));
+				// A key named twice keeps its last value.
+				result[keyAndValueStrings[0].Replace(" ", string.Empty)] = keyAndValueStrings[1].Replace(" ", string.Empty);
 			}
 
 			return result;

@@ -28,8 +28,8 @@ namespace RENNOVIA.Services.CrossPromotion
 		}
 
 		/// <summary>
-		/// Pending handlers for one bundle; each list is cleared after it fires, so every handler
-		/// is called at most once.
+		/// Pending handlers for one bundle; each list is cleared after it fires, and a success
+		/// clears both, so every handler is called at most once.
 		/// </summary>
 		private class PrefabRequestCallbacks
 		{
@@ -77,6 +77,8 @@ namespace RENNOVIA.Services.CrossPromotion
 					}
 				}
 				_success.Clear();
+				// The requests are answered, so their failure handlers are dropped too.
+				_failure.Clear();
 			}
 
 			/// <summary>

@@ -136,23 +136,30 @@ namespace RENNOVIA.Services.CrossPromotion
 			// notify about success for all listeners
 			DownloadedIconEvent(iconCtrlComp);
 
-			// update loaded icons counter
-			_requestedLangsPlacesState[lang]++;
+			// The language may have been cleared while the icon was downloading.
+			if ( _requestedLangsPlacesState.ContainsKey(lang) ) {
+				// update loaded icons counter
+				_requestedLangsPlacesState[lang]++;
 
-			// you can go on, load other icon
-			_requestedLangsLoaderState[lang] = false;
+				// you can go on, load other icon
+				_requestedLangsLoaderState[lang] = false;
+			}
 			
 			// load relevant banner asset
 			LoadBanner(lang, appTag);
 		}
 
 		/// <summary>
-		/// Always frees the fetcher so the loop moves on; counts a slot only when the load did not
-		/// complete.
+		/// Frees the fetcher of a language still requested, so the loop moves on; counts a slot only
+		/// when the load did not complete.
 		/// </summary>
 		private void OnIconFailedDownload(PromoPrefabLoadEventArgs args)
 		{
 			MageAppUILang lang = StringUtils.GetLangFromBundleName(args.bundleName);
+			// The language may have been cleared while the icon was downloading.
+			if ( !_requestedLangsPlacesState.ContainsKey(lang) ) {
+				return;
+			}
 
 			// update loaded icons counter, if loaded prefab is null (load exception accured). Otherwise we just have an empty object with no connectors for it. But that's Ok.
 			if ( !args.completed ) {

@@ -187,10 +187,10 @@ public class CrossPromoStateController : GlobalSingletonBehaviour<CrossPromoStat
 
         SendStageAnalytics("configRequest", _attemptsCounter, codeVer, storageServer);
         
+        // Taken now, so a later update that arrives before this one finishes keeps its own number.
+        var attempt = _attemptsCounter;
         FileLoader.GetTextBlob(FileLoader.LoadSet.CROSS_PROMO, x => {
-            // _attemptsCounter is read when the callback runs, so a later update that arrives
-            // before this one finishes changes the attempt number that gets reported.
-            ProcessRequestResponce(x, _attemptsCounter, codeVer);
+            ProcessRequestResponce(x, attempt, codeVer);
 
             _waitingForUpdate = false;
         }, remoteConfigPath);

@@ -48,6 +48,7 @@ namespace RENNOVIA.Services.CrossPromotion
 					_mainAnimation = gameObject.GetComponentInChildren<Animation>();
 					// and check if both animation obj is have all necessary clips
 					if (
+						_mainAnimation == null ||
 						_mainAnimation[CrossConstants.animIntroClipName] == null ||
 						_mainAnimation[CrossConstants.animBackgroundClipName] == null
 					) {
@@ -154,6 +155,7 @@ namespace RENNOVIA.Services.CrossPromotion
 		private IEnumerator AsyncInit()
 		{
 			if ( mainAnimation == null ) {
+				_resetting = false;
 				yield break;
 			}
 
@@ -175,6 +177,7 @@ namespace RENNOVIA.Services.CrossPromotion
 		private IEnumerator AsyncReset()
 		{
 			if ( mainAnimation == null ) {
+				_resetting = false;
 				yield break;
 			}
 
@@ -196,6 +199,10 @@ namespace RENNOVIA.Services.CrossPromotion
 		private IEnumerator ResetAnim(Action callback)
 		{
 			if ( mainAnimation == null ) {
+				if ( callback != null ) {
+					callback();
+				}
+				_resetting = false;
 				yield break;
 			}
 

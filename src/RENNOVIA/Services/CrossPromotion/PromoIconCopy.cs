@@ -392,6 +392,7 @@ public class PromoIconCopy : MonoBehaviour {
 			}
 			else {
 				_isVisible = true;
+				_newVisibilityState = true;
 			}
 		}
 		else {

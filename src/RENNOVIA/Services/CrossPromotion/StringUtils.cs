@@ -164,15 +164,14 @@ public static class StringUtils
 		// get last index from '-' before bundle bundle version
 		index = fullBundleName.LastIndexOf("-", StringComparison.OrdinalIgnoreCase);
 
-		if (index == -1)
+		// Also covers a name with no version, where the last '-' is the one right after the type.
+		if (index < startIndex)
 		{
 			return string.Empty;
 		}
 
 		int lastIndex = index;
 
-		// If the last '-' is the one right after the type, the length is negative and Substring
-		// throws.
 		return fullBundleName.Substring(startIndex, lastIndex - startIndex);
 	}
 

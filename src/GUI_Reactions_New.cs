@@ -580,7 +580,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 					case "arrow":
 						if (__unlock_home)
 						{
-							__unlock_mode = false;
+							__unlock_home = false;
 							StartCoroutine(MgCoroutineHelper.WaitThenCallback(2, () =>
 							{
 								__unlock_home = true;
@@ -828,7 +828,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 	            if ((p == 1))
 	            {
 		            AudioController.Group s = AudioController.GetGroup(Audio.GroupName_Voice);
-		            Debug.Log("group.name: " + s.name + "\ngroup.SoundsCount: " + s.SoundsCount);
+		            if (s != null) Debug.Log("group.name: " + s.name + "\ngroup.SoundsCount: " + s.SoundsCount);
 		            if (s != null && s.SoundsCount != 0) { sw = false; }
 		            if (sw)
 		            {

@@ -134,6 +134,8 @@ public static class MeshUnParser
         if (orig.uv.Length > 0) mirrorMesh.uv = orig.uv;
         if (orig.uv2.Length > 0) mirrorMesh.uv2 = orig.uv2;
         if (orig.colors.Length > 0) mirrorMesh.colors = orig.colors;
+        if (orig.boneWeights.Length > 0) mirrorMesh.boneWeights = orig.boneWeights;
+        if (orig.bindposes.Length > 0) mirrorMesh.bindposes = orig.bindposes;
         return mirrorMesh;
     }
 
@@ -192,9 +194,9 @@ public static class MeshUnParser
 
         if (containsBoneWeights)
             boneBind = ReadBindPoses(bytes, ReturnMesh);
-        // Bits per bone index are floor(log2(count-1))+1. For example, 5 bind poses give 3 bits,
-        // covering 0..4.
-        int boneCountBits = (int)Mathf.Log(boneBind - 1, 2) + 1;
+        // Bits per bone index are floor(log2(count-1))+1, at least 1. For example, 5 bind poses give
+        // 3 bits, covering 0..4, and one bind pose gives 1 bit.
+        int boneCountBits = (int)Mathf.Log(Mathf.Max(boneBind - 1, 1), 2) + 1;
 
 
         // Little-endian signed 16-bit, so raw values above 32767 read as negative.

@@ -569,7 +569,7 @@ public class MiniGalleryController : BaseBehavior
                     {
                         if (this._activeItem == null || this._boxData[this._activeItem.name].character == null)
                         {
-                            yield return null;
+                            continue;
                         }
 
                         Messenger.Broadcast("MiniOnActiveItem", this._boxData[this._activeItem.name].character);
@@ -1208,7 +1208,7 @@ public class MiniGalleryController : BaseBehavior
                 continue;
             }
 
-            if (copies.Count() < i)
+            if (copies.Count() < index)
             {
                 break;
             }
@@ -1245,6 +1245,8 @@ public class MiniGalleryController : BaseBehavior
 
         GlobalSingletonBehaviour<CrossManager>.instance.ChangedLanguage();
         this.LoadPromo();
+        // The promo boxes were made anew, so their characters and locks are collected again.
+        this.CollectBoxData();
     }
 
     void MaxMinKeys()

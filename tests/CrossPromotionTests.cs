@@ -12,7 +12,7 @@ public class CrossPromotionTests : HostTest
 
     // Promo bundles with blank art: an icon 200 wide between its bound anchors, a banner with its
     // app-link button.
-    static void ServeBundles(string tag, string icoCode, string lang = "en", string bannerPart = "")
+    internal static void ServeBundles(string tag, string icoCode, string lang = "en", string bannerPart = "")
     {
         Serve(Bundles + tag + "-ico-" + icoCode + "-" + lang + ".unity3d", "{\"assets\": {\"" + tag + "\": {\"name\": \"" + tag + "\", \"components\": [" + Clips + "], \"children\": [{\"name\": \"CTRL\", \"children\": ["
             + "{\"name\": \"Bounds\", \"children\": [{\"name\": \"left_top\", \"position\": [-100, 100, 0]}, {\"name\": \"right_bottom\", \"position\": [100, -100, 0]}]},"

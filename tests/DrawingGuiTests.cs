@@ -6,7 +6,7 @@ using Xunit;
 
 public class DrawingGuiTests : HostTest
 {
-    static readonly string[] Names = { "01_button:color=255,0,0", "02_button:color=0,0,255", "03_button:color=0,230,0", "04_button:color=eraser", "05_button:color=random", "06_button:prev", "07_button:next", "08_button:home", "09_button:cheat" };
+    static readonly string[] Names = { "01_button:color=255,0,0", "02_button:color=0,0,255", "03_button:color=0,230,0", "04_button:color=eraser", "05_button:color=random", "06_button:prev", "07_button:next", "08_button:home", "09_button:cheat", "10_button:arrow", "11_button:drawing" };
 
     // The drawing screen: its GUI widgets in a row at the bottom, the drawing settings and the
     // scene root.
@@ -131,6 +131,21 @@ public class DrawingGuiTests : HostTest
         TapWidget(7);
         Assert.False(PlayerPrefs.HasKey("FirstRate"));
         ScenarioPlayer.SetVar("[enddraw]", false);
+    }
+
+    [Fact]
+    public void TheArrowHoldsItselfForTwoSecondsAndLeavesTheModesOpen()
+    {
+        ChooseScriptMini.TapDrawing = false;
+        GuiScene().Sound_Home = new AudioClip { name = "home" };
+        TapWidget(9);
+        TapWidget(9);
+        Assert.Equal(1, LogCount("Audio: play home"));
+        TapWidget(10);
+        Assert.True(ChooseScriptMini.TapDrawing);
+        Host.Run(2.1f);
+        TapWidget(9);
+        Assert.Equal(2, LogCount("Audio: play home"));
     }
 
     [Fact]

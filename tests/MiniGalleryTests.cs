@@ -8,10 +8,11 @@ public class MiniGalleryTests : HostTest
 {
     // A gallery scene: 10 items in 5 packs of 2 ("ch0.." and "ch1.."), one 400 wide source box per
     // pack, a 1024x768 camera of one unit per pixel.
-    static MiniGalleryController Gallery()
+    static MiniGalleryController Gallery(System.Action beforeStart = null)
     {
         var cam = UIScene().transform.parent.GetComponent<Camera>();
         cam.orthographicSize = 384f;
+        beforeStart?.Invoke();
         var sources = new GameObject[5];
         for (int p = 0; p < 5; p++)
         {
@@ -129,6 +130,32 @@ public class MiniGalleryTests : HostTest
         g = Gallery();
         Assert.Equal("3", g.ActiveItem.tag);
         Assert.Equal("ch1-item7(Clone)", Character(g));
+    }
+
+    [Fact]
+    public void APromoBoxMadeAgainForANewLanguageHandsOnItsNewCharacter()
+    {
+        PlayerPrefs.SetString("PromoPosition", "1,0,0,0,0");
+        var g = Gallery(() =>
+        {
+            RemoteSettingsFile("{" + IconRemoteSettings + "}");
+            CrossPromotionTests.ServeBundles("colors", "2");
+            CrossPromotionTests.ServeBundles("puzzle", "1");
+            RENNOVIA.Services.CrossPromotion.CrossManager.instance.ToString();
+            RunUntil(() => Object.FindObjectsOfType<RENNOVIA.Services.CrossPromotion.PromoIconOriginal>().Count(o => o.isReady) == 2);
+        });
+        Assert.Equal(11, g.transform.childCount);
+        AppState.instance.currentLang = MageAppUILang.de;
+        Host.Frame();
+        AppState.instance.currentLang = MageAppUILang.en;
+        Assert.Equal(11, g.transform.childCount);
+
+        var shown = new List<GameObject>();
+        Messenger.AddListener<GameObject>("MiniOnActiveItem", c => shown.Add(c));
+        Host.Run(4.1f);
+        for (int i = 0; i < 2; i++) { Host.Tap(new Vector2(512f + 640f, 384f)); Host.Run(0.6f); }
+        Assert.NotNull(g.ActiveItem.GetComponentInChildren<RENNOVIA.Services.CrossPromotion.PromoIconCopy>());
+        Assert.True(shown.Last() != null);
     }
 
     [Fact]

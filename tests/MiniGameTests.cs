@@ -107,7 +107,7 @@ public class MiniGameTests : HostTest
         foreach (var b in mg._instBtns)
             Assert.Equal(Face(b, "btn_play_act").Substring(3), Face(b, "btn_play_pas").Substring(3));
         Assert.Equal(3, mg._instBtns.Select(b => Face(b, "btn_play_act")).Distinct().Count());
-        Assert.Equal(new[] { "act3" }, mg.btnActTxtr.Select(t => t.name));
+        Assert.Single(mg.btnActTxtr);
         Assert.Equal(360f, mg.transform.Find("btn_PlayContainer").GetComponent<RectTransform>().sizeDelta.x);
         Assert.True(mg.GetComponent<Animation>().IsPlaying("MG_ShowBtn"));
 

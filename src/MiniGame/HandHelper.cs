@@ -60,6 +60,11 @@ namespace MiniGame
         public void StopHand()
         {
             StopAllCoroutines();
+            // A simulated press waiting for its reset is undone here, as its reset was just stopped.
+            if (_handState == HandState.OnButton && _isMove == 0 && _index != -1)
+            {
+                _miniGameBtn.ResetState(_index);
+            }
             if (_handAlpha != 0)
             {
                 // The assignment inside the call resets _handAlpha to 0 as well, so the next
@@ -149,7 +154,7 @@ namespace MiniGame
                 if ((hand.transform.position.x >= _newStage.RightTopBorder.x - 150) || (hand.transform.position.x <= _newStage.LeftBottomBorder.x + 150))
                 {
                     _isMove = 0;
-                    _handMat.color = new Color(_handMat.color.r, _handMat.color.g, _handMat.color.b, 0);
+                    _handMat.color = new Color(_handMat.color.r, _handMat.color.g, _handMat.color.b, _handAlpha = 0);
                     // After a character touch the drag leads to a button hint; otherwise it leads
                     // to a character touch.
                     if (_prevHandState == HandState.OnPers)

@@ -46,9 +46,8 @@ namespace MiniGame
                
                 if (btnActTxtr != null && btnActTxtr.Count != 0)
                 {
-                    // Int Random.Range excludes the max, so the last texture in the list is never
-                    // picked.
-                    randIndex = Random.Range(0, btnActTxtr.Count - 1);
+                    // Int Random.Range excludes the max, so any texture in the list can be picked.
+                    randIndex = Random.Range(0, btnActTxtr.Count);
                     SetBtnMaterial(instBtn, "btn_play_act", randIndex, btnActTxtr, false);
                     // The passive texture uses the same index as the active one after the active
                     // list has already shrunk, so the two lists pair by position.
@@ -56,7 +55,7 @@ namespace MiniGame
                 }
                 if (centerTxtr != null && centerTxtr.Count != 0)
                 {
-                    randIndex2 = Random.Range(0, centerTxtr.Count - 1);
+                    randIndex2 = Random.Range(0, centerTxtr.Count);
                     SetBtnMaterial(instBtn, "monkey", randIndex2, centerTxtr, true);
                 }
 

@@ -632,9 +632,9 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
           __InitShortBundlesId();
         }
 
-        // Resolves the same way as fullVersionAppId: freemium under the lite/full model maps to
+        // Resolves the same way as fullVersionAppId: freemium outside the lite/full model maps to
         // its own id, and everything else maps to the paid id.
-        return _usingLiteFullModel && _activeAppType == MageAppType.freemium ? _shortBundleIds[MageAppType.freemium] : _shortBundleIds[MageAppType.paid];
+        return !_usingLiteFullModel && _activeAppType == MageAppType.freemium ? _shortBundleIds[MageAppType.freemium] : _shortBundleIds[MageAppType.paid];
       }
     }
 

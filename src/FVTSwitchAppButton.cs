@@ -124,6 +124,8 @@ public class FVTSwitchAppButton : MonoBehaviour
 
   void Awake () {
     _initialScale = transform.localScale;
+    // Kept for OnDestroy in case it runs before AsyncInitRecognizer stores it.
+    __multiTouchState = Input.multiTouchEnabled;
     _collider = GetComponent<Collider>();
     // With no camera assigned, the first active camera is used for the raycast.
     if ( workCamera == null && Camera.allCamerasCount >= 1 ) {

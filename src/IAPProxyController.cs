@@ -407,11 +407,12 @@ public static class CountryAnalyzer
         countryWasChecked = true;
       }
 
-      // Guesses that end in UN are not stored, so the check and its event repeat on later reads.
+      // Guesses are not stored, so the check and its event run once a session.
       if (!countryWasChecked)
       {
         paramsForAnalytics.Clear();
         checkCountry();
+        countryWasChecked = true;
 
         paramsForAnalytics.Add("game_launch_number", RennoviaSomeAnalytics.currentGameLaunchCount);
         paramsForAnalytics.Add("minutes_after_first_launch", RennoviaSomeAnalytics.timeAfterFirstLaunchInMinutes);
@@ -488,8 +489,8 @@ public static class CountryAnalyzer
     }
 
     // Everything before the first '{' in the response is dropped, so a prefix in front of the JSON
-    // body does not stop parsing.
-    var jsonContent = response.Content.Substring(response.Content.IndexOf('{'));
+    // body does not stop parsing; a body with no '{' is kept whole and fails to parse below.
+    var jsonContent = response.Content.Substring(Math.Max(0, response.Content.IndexOf('{')));
     try
     {
       var cc = JsonUtility.FromJson<CountryChecker>(jsonContent);

@@ -8,17 +8,21 @@ using System;
 public class MageReviewButton : BaseOpenUrlButton
 {
 	/// <summary>
-	/// Destroyed one second after the review opens; while set, further touches are ignored.
+	/// Destroyed one second after the review opens; until then further touches are ignored.
 	/// </summary>
 	public GameObject uiView;
 	public Action<MonoBehaviour> doneRequestReviewHandler;
+
+	private bool _reviewPending;
 
 	private void OpenReview()
 	{
 		ReviewRequestProxy.OpenReview();
 
+		_reviewPending = true;
 		StartCoroutine(MgCoroutineHelper.WaitThenCallback(1, () => 
 		{
+			_reviewPending = false;
 			if (uiView != null)
 			{
 				Destroy(uiView);
@@ -37,8 +41,8 @@ public class MageReviewButton : BaseOpenUrlButton
 
 	protected override void DoTouch()
     {
-		// A non-null view means a review is pending, so repeated taps neither track nor reopen.
-		if (uiView != null)
+		// While a review is pending, repeated taps neither track nor reopen.
+		if (_reviewPending)
 			return;
 
 		uaData["action"] = "touch";

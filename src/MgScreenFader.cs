@@ -92,7 +92,7 @@ public class MgScreenFader : MonoBehaviour
 		}
 		
 		float __curTime = Time.time;
-		if( __curTime > _endTime )
+		if( __curTime >= _endTime )
 		{
 			_guiTexture.color = _colorFadeEnd;
 			

@@ -110,8 +110,8 @@ public class MgTransparentEffect : MonoBehaviour
 		_startAlpha = 1f - _endAlpha;
 		_alpha = _startAlpha;
 		
-		// The step is added once per Update, yet it is sized from fixedDeltaTime.
-		_delta = Time.fixedDeltaTime * speed / _duration;
+		// Alpha per second; each Update adds it times the frame's time.
+		_delta = 1f / _duration;
 		
 		if(_startAlpha > _endAlpha)
 		{
@@ -172,7 +172,7 @@ public class MgTransparentEffect : MonoBehaviour
 			SetTransparent(_alpha);
 		}
 		
-		_alpha += _delta;
+		_alpha += _delta * Time.deltaTime;
 	}
 	
     private void OnDestroy()

@@ -35,6 +35,7 @@ public class RennoviaSomeAnalytics : MonoBehaviour
     }
     private static int _totalGameTimeInMinutes;
     private static long timeSessionsStart;
+    private static long _leftoverSessionTicks;
 
     private void Awake()
     {
@@ -74,15 +75,16 @@ public class RennoviaSomeAnalytics : MonoBehaviour
     {
         if (pause)
         {
-            // Folds the running session into the stored total on pause; resume restarts the
-            // session clock so paused time is not counted.
+            // Folds the running session's whole minutes into the stored total on pause; resume
+            // restarts the session clock from the seconds left over, so paused time is not counted.
+            _leftoverSessionTicks = (DateTime.Now.Ticks - timeSessionsStart) % TicksToMinutes;
             _totalGameTimeInMinutes = totalGameTimeInMinutes;
             MgLocalPrefs.instance.SetInt(KEY_TOTAL_GAME_TIME_IN_MINUTES, _totalGameTimeInMinutes);
             MgLocalPrefs.instance.Save(true);
         }
         else
         {
-            timeSessionsStart = DateTime.Now.Ticks;
+            timeSessionsStart = DateTime.Now.Ticks - _leftoverSessionTicks;
         }
     }
 }

@@ -31,13 +31,19 @@ public class CountryTests : HostTest
         Assert.Equal(MageAppCountryCode.CH, CountryAnalyzer.userCountry);
         Assert.Contains("Analytics: ads_userCountry_google {rs_result=no_connection, user_currency=, user_language=German, user_utc_offset=" + Offset, string.Join("\n", Host.Log));
 
+        // A guess is made once a session; each reset of the flag below starts a new session.
         MgLocalPrefs.instance.SetValue("userCountryJson", Config(1, ""));
+        Assert.Equal(MageAppCountryCode.CH, CountryAnalyzer.userCountry);
+        Assert.Equal(1, LogCount("Analytics: ads_userCountry_google"));
+        ResetStatic(typeof(CountryAnalyzer), "countryWasChecked", false);
         Assert.Equal(MageAppCountryCode.AT, CountryAnalyzer.userCountry);
         Host.SystemLanguage = SystemLanguage.French;
         MgLocalPrefs.instance.SetValue("userCountryJson", Config(1, "EUR"));
+        ResetStatic(typeof(CountryAnalyzer), "countryWasChecked", false);
         Assert.Equal(MageAppCountryCode.UN, CountryAnalyzer.userCountry);
 
         RemoteSettingsFile("{\"ad_userCountry\": \"FR\"}");
+        ResetStatic(typeof(CountryAnalyzer), "countryWasChecked", false);
         Assert.Equal(MageAppCountryCode.FR, CountryAnalyzer.userCountry);
         Host.Reset(DataDir);
         Assert.Equal(MageAppCountryCode.FR, CountryAnalyzer.userCountry);
@@ -75,6 +81,7 @@ public class CountryTests : HostTest
         EventHandler<MonetisationService.UserCategoryEventArgs> handler = (s, e) => raised = e.userType.ToString();
         MonetisationService.UserCategoryChanged += handler;
         ResetStatic(typeof(MonetisationService), "wasInited", false);
+        ResetStatic(typeof(CountryAnalyzer), "countryWasChecked", false);
         MonetisationService.ManualInit();
         MonetisationService.UserCategoryChanged -= handler;
 

@@ -51,17 +51,18 @@ public class ReviewAndLanguageTests : HostTest
         Assert.Equal(new[] { "com.studio.example.kidsdraw.free" }, Device.ReviewRequests);
 
         var mage = Inactive<MageReviewButton>("mageReview");
-        mage.uiView = null;
         mage.widgetSettings.parentalGate = true;
-        mage.gameObject.SetActive(true);
         mage.uiView = new GameObject("rateView");
-        mage.Touch();
-        Assert.Single(Device.OpenedStorePages);
-        mage.uiView = null;
+        mage.gameObject.SetActive(true);
         mage.Touch();
         PassGate();
         Assert.Equal(2, Device.OpenedStorePages.Count);
         Assert.Contains("Analytics: MageReviewButton {action=open}", Host.Log);
+        // While the review is pending a tap is ignored; its view goes a second later.
+        mage.Touch();
+        Assert.Equal(1, LogCount("Analytics: MageReviewButton {action=touch}"));
+        Host.Run(1.1f);
+        Assert.Null(GameObject.Find("rateView"));
     }
 
     [Fact]

@@ -17,6 +17,16 @@ public class SettingsTests : HostTest
         Assert.Equal("com.studio.example.kidsdraw.free", info.liteVersionAppId);
         Assert.Equal("market://details?id=com.studio.example.kidsdraw", info.GetFullVersionUri());
         Assert.True(info.IsCurrentAppProduct("kidsdraw"));
+
+        // A freemium build under the lite/full model has the paid build as its full version.
+        var type = typeof(AppSettings.AppInformation).GetProperty("activeAppType");
+        type.SetValue(info, MageAppType.freemium);
+        try
+        {
+            Assert.Equal("com.studio.example.kidsdraw", info.fullVersionAppId);
+            Assert.Equal("kidsdraw", info.fullVersionShortBundleId);
+        }
+        finally { type.SetValue(info, MageAppType.free); }
     }
 
     [Fact]

@@ -61,7 +61,7 @@ namespace RENNOVIA.FileStorage
 
     private static object Service(MageAppStorageServices storage)
     {
-      return storage == MageAppStorageServices.Azure ? (object)blobService : ovhClient;
+      return storage == MageAppStorageServices.Azure ? blobService : ovhClient;
     }
 
     private static string Endpoint(object service)

@@ -86,7 +86,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				{
 					// Reported as a 10-point bucket, e.g. 3 of 7 gives 42.8, floored to 42,
 					// bucketed to [40, 50)%.
-					float floatRate = ((float)loadedBundles / (float)bundlesToLoad * 100f);
+					float floatRate = ((float)loadedBundles / bundlesToLoad * 100f);
 					// The clamp to 90 keeps rates over 100% (more loads than requests) inside the
 					// top bucket [90, 100)%.
 					int rangeBottom = Mathf.Clamp(Mathf.FloorToInt(floatRate) / 10 * 10, 0, 90);

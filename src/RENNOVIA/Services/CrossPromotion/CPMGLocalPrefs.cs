@@ -179,9 +179,7 @@ namespace RENNOVIA.Services.CrossPromotion
 			string storedTimestamp = GetString(key, string.Empty, logResult);
 
 			// An empty stored string is treated like a missing one and gives the default.
-			DateTimeOffset result = !string.IsNullOrEmpty(storedTimestamp) ? storedTimestamp.ToUtcDateTime() : defaultValue;
-
-			return result;
+			return !string.IsNullOrEmpty(storedTimestamp) ? storedTimestamp.ToUtcDateTime() : defaultValue;
 		}
 
 		/// <summary>

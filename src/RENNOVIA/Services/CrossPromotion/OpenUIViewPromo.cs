@@ -59,7 +59,7 @@ public class OpenUIViewPromo : OpenUIView
 
 			if (origBannerGObj != null)
 			{
-				GameObject bannerGObj = UnityEngine.Object.Instantiate(origBannerGObj) as GameObject;
+				GameObject bannerGObj = UnityEngine.Object.Instantiate(origBannerGObj);
 				bannerGObj.transform.localScale = Vector3.one;
 				bannerGObj.transform.rotation = Quaternion.identity;
 

@@ -99,9 +99,7 @@ public static class StringUtils
 
 		try
 		{
-			MageAppUILang convertedLang = (MageAppUILang) Enum.Parse(typeof(MageAppUILang), langString, true);
-
-			return convertedLang;
+			return (MageAppUILang) Enum.Parse(typeof(MageAppUILang), langString, true);
 		}
 		catch
 		{
@@ -170,9 +168,7 @@ public static class StringUtils
 			return string.Empty;
 		}
 
-		int lastIndex = index;
-
-		return fullBundleName.Substring(startIndex, lastIndex - startIndex);
+		return fullBundleName.Substring(startIndex, index - startIndex);
 	}
 
 	// additional private methods

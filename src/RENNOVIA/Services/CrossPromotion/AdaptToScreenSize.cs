@@ -18,12 +18,12 @@ public class AdaptToScreenSize : MonoBehaviour {
         var trans = transform;
         trans.position = new Vector3(pos.x, pos.y, trans.position.z);
           
-        var rendSiz = CrossUtils.GetRendSize(gameObject, true);
-        if (rendSiz.x > 0.0f && rendSiz.y > 0.0f) {
+        var rendSize = CrossUtils.GetRendSize(gameObject, true);
+        if (rendSize.x > 0.0f && rendSize.y > 0.0f) {
             // The object is only ever scaled up. X and Y are scaled separately, so the aspect
             // ratio can change.
-            if (rendSiz.x < cameraSize.x || rendSiz.y < cameraSize.y) {
-                transform.localScale = new Vector3(cameraSize.x / rendSiz.x, cameraSize.y / rendSiz.y, 1.0f);
+            if (rendSize.x < cameraSize.x || rendSize.y < cameraSize.y) {
+                transform.localScale = new Vector3(cameraSize.x / rendSize.x, cameraSize.y / rendSize.y, 1.0f);
             }
         }
     }

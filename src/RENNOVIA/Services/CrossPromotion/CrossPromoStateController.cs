@@ -189,8 +189,8 @@ public class CrossPromoStateController : GlobalSingletonBehaviour<CrossPromoStat
         
         // Taken now, so a later update that arrives before this one finishes keeps its own number.
         var attempt = _attemptsCounter;
-        FileLoader.GetTextBlob(FileLoader.LoadSet.CROSS_PROMO, x => {
-            ProcessRequestResponce(x, attempt, codeVer);
+        FileLoader.GetTextBlob(FileLoader.LoadSet.CROSS_PROMO, response => {
+            ProcessRequestResponce(response, attempt, codeVer);
 
             _waitingForUpdate = false;
         }, remoteConfigPath);
@@ -217,8 +217,8 @@ public class CrossPromoStateController : GlobalSingletonBehaviour<CrossPromoStat
             return;
         }
 
-        var newConfigVersion = CrossPromoState.CreateFromString(response.Content);
-        if (newConfigVersion == null) {
+        var newState = CrossPromoState.CreateFromString(response.Content);
+        if (newState == null) {
             LogError("received server responce. Can not process file content. Url: ", response.Url);
 
             SendConfigFailureEvent("parseError", attempt, newCodeVersion, storageServer);
@@ -228,9 +228,9 @@ public class CrossPromoStateController : GlobalSingletonBehaviour<CrossPromoStat
 
         // The downloaded file must carry exactly the version announced by Remote Settings, or it
         // is rejected.
-        if (newConfigVersion.codeVersion != newCodeVersion) {
+        if (newState.codeVersion != newCodeVersion) {
             LogWarning("received server responce. Version on server (", 
-                       newConfigVersion.codeVersion, ") is different from the requested one (", 
+                       newState.codeVersion, ") is different from the requested one (", 
                        newCodeVersion, "). Url: ", response.Url);
 
             SendConfigFailureEvent("versionMismatch", attempt, newCodeVersion, storageServer);
@@ -238,7 +238,7 @@ public class CrossPromoStateController : GlobalSingletonBehaviour<CrossPromoStat
             return;
         }
 
-        if (!newConfigVersion.SaveToFile()) {
+        if (!newState.SaveToFile()) {
             LogError("failed to save new data to the device. Url: ", response.Url);
 
             SendConfigFailureEvent("saveError", attempt, newCodeVersion, storageServer);
@@ -246,7 +246,7 @@ public class CrossPromoStateController : GlobalSingletonBehaviour<CrossPromoStat
             return;
         }
 
-        _state = newConfigVersion;
+        _state = newState;
 
         Log("successfully updated from server (new version is ", newCodeVersion, ")");
 

@@ -71,25 +71,25 @@ public class PromoBannerCloseBtn : MonoBehaviour
 		Vector2 cameraRectSize = new Vector2(mainCam.orthographicSize * mainCam.aspect, mainCam.orthographicSize);
 		
 		// World units per screen pixel multiplied by DPI, which gives world units per inch.
-		float pixelsPerInch = 2f * cameraRectSize.y / Screen.height;
-		pixelsPerInch *= SysUtilsProxy.dpi;
+		float unitsPerInch = 2f * cameraRectSize.y / Screen.height;
+		unitsPerInch *= SysUtilsProxy.dpi;
 		
-		bool vertical = (mainCam.aspect >= 1f);
+		bool landscape = (mainCam.aspect >= 1f);
 		
 		float scale = 1f;
 		
 		Vector3 closeBtnRendSize = CrossUtils.GetRendSize(closeWidgetGObj, true);
 
-		float closeBtnSizeInInches = pixelsPerInch * GetBtnSizeInInches();
+		float closeBtnWorldSize = unitsPerInch * GetBtnSizeInInches();
 		// The scale fits the button's unscaled renderer size inside the target square while
 		// keeping its aspect.
-		scale = Mathf.Min(closeBtnSizeInInches/closeBtnRendSize.x, closeBtnSizeInInches/closeBtnRendSize.y);
+		scale = Mathf.Min(closeBtnWorldSize/closeBtnRendSize.x, closeBtnWorldSize/closeBtnRendSize.y);
 		
 		float newCloseBtnHeight = scale * closeBtnRendSize.y;
 		
 		float scaledPrefabHeight = newCloseBtnHeight / prefabHeight;
 		
-		if (vertical == false)
+		if (landscape == false)
 		{
 			// When the screen is taller than wide, the button is limited to 21% of the prefab
 			// height on tablets and 25% on phones.
@@ -113,14 +113,14 @@ public class PromoBannerCloseBtn : MonoBehaviour
 		
 		Vector3 shiftPos = Vector3.zero;
 
-		if (vertical)
+		if (landscape)
 		{
 			// On screens with an aspect of 2.1 or more, the button is shifted 0.24 inches inward.
 			if (mainCam.aspect >= 2.1f)
 			{
 				// move away from iPhoneX bang on beautiful banners
 				
-				targetPos.x += pixelsPerInch * 0.24f;
+				targetPos.x += unitsPerInch * 0.24f;
 			}
 			
 			shiftPos = targetPos - new Vector3(closeBtnRendBounds.min.x,

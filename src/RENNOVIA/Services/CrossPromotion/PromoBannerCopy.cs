@@ -107,11 +107,11 @@ namespace RENNOVIA.Services.CrossPromotion
 
 				// Horizontal clamp uses the position before the center shift, so only the extra
 				// shift decides the overflow.
-				Vector3 posX = newPos - extraShift;
+				Vector3 unshiftedPos = newPos - extraShift;
 
 				// balance banner by X axis
 				float maxX = newPos.x + 0.5f * screenSize.x;
-				float farX = posX.x + halfSize.x;
+				float farX = unshiftedPos.x + halfSize.x;
 				// Pushes the banner back inside the right edge, or else the left edge, by the
 				// overflow amount.
 				if ( farX > maxX ) {
@@ -119,7 +119,7 @@ namespace RENNOVIA.Services.CrossPromotion
 				}
 				else {
 					maxX = newPos.x - 0.5f * screenSize.x;
-					farX = posX.x - halfSize.x;
+					farX = unshiftedPos.x - halfSize.x;
 					if ( farX < maxX ) {
 						pos.x += ( maxX - farX );
 					}
@@ -133,9 +133,9 @@ namespace RENNOVIA.Services.CrossPromotion
 
 				// save sizes for close btn
 				closeBtnHeight = 2 * halfSize.y;
-				closeBtnShift = posX.y + halfSize.y;
-				backgroundMinZ = posX.z - halfSize.z;
-				backgroundMaxZ = posX.z + halfSize.z;
+				closeBtnShift = unshiftedPos.y + halfSize.y;
+				backgroundMinZ = unshiftedPos.z - halfSize.z;
+				backgroundMaxZ = unshiftedPos.z + halfSize.z;
 			}
 
 			AdaptToScreenSize adapter = GetComponentInChildren<AdaptToScreenSize>();

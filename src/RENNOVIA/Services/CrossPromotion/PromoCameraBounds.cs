@@ -61,11 +61,11 @@ namespace RENNOVIA.Services.CrossPromotion
 			_prevFarClipPlane = _camera.farClipPlane;
 
 			// Half extents of the view: ortho size 5 with aspect 2 gives 10 by 5.
-			var centerShift = new Vector2(_camera.orthographicSize * _camera.aspect, _camera.orthographicSize);
+			var halfSize = new Vector2(_camera.orthographicSize * _camera.aspect, _camera.orthographicSize);
 						
-			this._rect.xMin = position.x + _leftMargin - centerShift.x;
-			this._rect.yMin = position.y + _bottomMargin - centerShift.y;
-			this._rect.size = 2f * centerShift - new Vector2(_leftMargin + _rightMargin, _topMargin + _bottomMargin);
+			this._rect.xMin = position.x + _leftMargin - halfSize.x;
+			this._rect.yMin = position.y + _bottomMargin - halfSize.y;
+			this._rect.size = 2f * halfSize - new Vector2(_leftMargin + _rightMargin, _topMargin + _bottomMargin);
 			
 			// Near bound has an extra 1.5 unit offset beyond the near clip plane and the margin.
 			this._zMin = position.z + _zMinMargin + _camera.nearClipPlane + 1.5f;

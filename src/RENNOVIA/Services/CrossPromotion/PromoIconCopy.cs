@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using DateTime=System.DateTimeOffset;
 
 
 namespace RENNOVIA.Services.CrossPromotion {
@@ -442,11 +441,11 @@ public class PromoIconCopy : MonoBehaviour {
 		_destroyedVisibilityStatePrefsKey = CPMgLocalPrefs.CreateKey("icon.destroyState." + appTag);
 		if (CPMgLocalPrefs.HasKey(_destroyedTimePrefsKey)) {
 			// how is long icon was disabled/destroyed 
-			var defaultValue = DateTime.Now.AddSeconds(-1d * (CPIconRemoteSettings.visibilityMinTime + 10d));
+			var defaultValue = DateTimeOffset.Now.AddSeconds(-1d * (CPIconRemoteSettings.visibilityMinTime + 10d));
 			var prevDestroyTime = CPMgLocalPrefs.GetTimeOffset(_destroyedTimePrefsKey, defaultValue);
 			// Now and UtcNow on DateTimeOffset are the same instant in different offsets, so the
 			// subtraction gives the real elapsed seconds.
-			var timeSinceDestroyed = DateTime.UtcNow.Subtract(prevDestroyTime).TotalSeconds;
+			var timeSinceDestroyed = DateTimeOffset.UtcNow.Subtract(prevDestroyTime).TotalSeconds;
 
 			bool savedStateIsVisible = CPMgLocalPrefs.GetBool(_destroyedVisibilityStatePrefsKey, false); // by default false
 			SetVisibilityOnStartOrEnable(savedStateIsVisible, (float)timeSinceDestroyed);

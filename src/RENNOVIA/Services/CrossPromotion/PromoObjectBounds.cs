@@ -116,12 +116,12 @@ namespace RENNOVIA.Services.CrossPromotion
 			var scaledSizeHalf = 0.5f * Vector3.Scale(_baseSize, scaleRatio);
 			var scaledCenterShift = Vector3.Scale(_baseCenterShift, scaleRatio);
 			
-			var p1 = position + scaledCenterShift - scaledSizeHalf;
+			var minCorner = position + scaledCenterShift - scaledSizeHalf;
 			
-			_rect.xMin = p1.x;
-			_rect.yMin = p1.y;
-			_rect.size = (Vector2)(2.0f * scaledSizeHalf);
-			_zMin = p1.z;
+			_rect.xMin = minCorner.x;
+			_rect.yMin = minCorner.y;
+			_rect.size = 2.0f * scaledSizeHalf;
+			_zMin = minCorner.z;
 			_zMax = position.z + scaledCenterShift.z + scaledSizeHalf.z;
 			
 			return true;

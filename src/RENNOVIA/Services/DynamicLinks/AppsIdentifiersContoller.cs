@@ -313,7 +313,7 @@ namespace RENNOVIA.Services.DynamicLinks
 			
 			bool hasNoAppTag = string.IsNullOrEmpty(curAppInfo.appTag);
 			string apptag = null;
-			string tmpValue = null;
+			string foundAppTag = null;
 			if (appsInfo != null)
 			{
 				for (int i = 0; i < appsInfo.Count; i++)
@@ -323,10 +323,10 @@ namespace RENNOVIA.Services.DynamicLinks
 					{
 						_appLinksInDevice.Add(apptag, CheckAppLinkInDevice(apptag));
 					}
-					if (hasNoAppTag && tmpValue == null && appsInfo[i].appId == curAppInfo.appId)
+					if (hasNoAppTag && foundAppTag == null && appsInfo[i].appId == curAppInfo.appId)
 					{
-						tmpValue = appsInfo[i].tag;
-						curAppInfo.UpdateAppTag(tmpValue);
+						foundAppTag = appsInfo[i].tag;
+						curAppInfo.UpdateAppTag(foundAppTag);
 					}
 				}
 			}
@@ -384,11 +384,11 @@ namespace RENNOVIA.Services.DynamicLinks
 			UpdateAppLinks();
 
 			//Analytics control
-			string tmpStrK = "openLink";
-			_openLinkEventPrefsKey = CPMgLocalPrefs.CreateKey(tmpStrK + "Event");
-			_openLinkAppPrefsKey = CPMgLocalPrefs.CreateKey(tmpStrK + "App");
-			_openLinkTagPrefsKey = CPMgLocalPrefs.CreateKey(tmpStrK + "Tag");
-			_openLinkTimePrefsKey = CPMgLocalPrefs.CreateKey(tmpStrK + "Time");
+			string keyPrefix = "openLink";
+			_openLinkEventPrefsKey = CPMgLocalPrefs.CreateKey(keyPrefix + "Event");
+			_openLinkAppPrefsKey = CPMgLocalPrefs.CreateKey(keyPrefix + "App");
+			_openLinkTagPrefsKey = CPMgLocalPrefs.CreateKey(keyPrefix + "Tag");
+			_openLinkTimePrefsKey = CPMgLocalPrefs.CreateKey(keyPrefix + "Time");
 			SendComeBackAnalytics();
 
 			//Listen Remote Settings update

@@ -92,9 +92,9 @@ public static class MeshUnParser
             if (lh.mirror)
             {
                 // The unmirrored key is added with count 0 and never overwrites an existing entry.
-                LinkHash standardMesh = new LinkHash(lh.text, false);
-                if(!UnPackedMeshes.ContainsKey(standardMesh))
-                    UnPackedMeshes.Add(standardMesh, new MeshNum(newMesh, 0));
+                LinkHash standardKey = new LinkHash(lh.text, false);
+                if(!UnPackedMeshes.ContainsKey(standardKey))
+                    UnPackedMeshes.Add(standardKey, new MeshNum(newMesh, 0));
                 Mesh mirrorMesh = MirrorMesh(newMesh);
                 SetMesh(blink.transform, mirrorMesh);
                 UnPackedMeshes.Add(lh, new MeshNum(mirrorMesh));
@@ -166,16 +166,16 @@ public static class MeshUnParser
     public static void BytesConvertToMesh(BytesLinkContainer currObj)
     {
         Transform meshObject = currObj.transform;
-        TextAsset dataPath = currObj.link;
-        if (dataPath == null)
+        TextAsset link = currObj.link;
+        if (link == null)
         {
             Debug.LogError("link is empty");
             return;
         }
         Mesh ReturnMesh = new Mesh();
         bIndex = 0;
-        int flagIntex = 0, currIndex = 0;
-        byte[] bytes = dataPath.bytes;
+        int partIndex = 0, currIndex = 0;
+        byte[] bytes = link.bytes;
         byte header = bytes[bIndex++];
         // Header bits 0-1 give the part type, bit 6 means bone weights follow, and bit 7 means an
         // accuracy byte follows.
@@ -209,10 +209,10 @@ public static class MeshUnParser
 
         // Gradient types use 1 bit per part for type 1 and 2 bits for type 2, rounded up to whole
         // bytes. For example, 10 parts at 2 bits take 3 bytes, giving 12 entries.
-        int[] uv2_arr = (meshPartType == 1) ? UnpackBits(bytes, 1, (localPartCount + 7) / 8) :
+        int[] gradTypes = (meshPartType == 1) ? UnpackBits(bytes, 1, (localPartCount + 7) / 8) :
             ((meshPartType == 2) ? UnpackBits(bytes, 2, (localPartCount * 2 + 7) / 8) : null);
         byte gradBits = (meshPartType == 1 || meshPartType == 2) ? bytes[bIndex++] : (byte)0;
-        int[] uv_arr = (meshPartType == 1 || meshPartType == 2) ? UnpackBits(bytes, gradBits, (localPartCount * gradBits + 7) / 8) : null;
+        int[] gradIndices = (meshPartType == 1 || meshPartType == 2) ? UnpackBits(bytes, gradBits, (localPartCount * gradBits + 7) / 8) : null;
         Vector2[] uvs = (meshPartType == 1 || meshPartType == 2) ? new Vector2[localVertexCount] : null;
         Vector2[] lv2 = (meshPartType == 1 || meshPartType == 2) ? new Vector2[localVertexCount] : null;
         BoneWeight[] boneWeights = !containsBoneWeights ? null : new BoneWeight[localVertexCount];
@@ -220,35 +220,35 @@ public static class MeshUnParser
         int currV = 0;
         int[/*Part*/][] locT = new int[localPartCount][];
         int[] startIndexArr = new int[localPartCount];
-        for (flagIntex = 0; flagIntex < localPartCount; flagIntex++)
+        for (partIndex = 0; partIndex < localPartCount; partIndex++)
         {
             // First vertex of each part. Triangle indices inside a part are relative to it.
-            startIndexArr[flagIntex] = currV;
+            startIndexArr[partIndex] = currV;
             if (meshPartType != 0)
-                locT[flagIntex] = ReadMeshPart(bytes, containsBoneWeights, accuracy, mult, boneCountBits,
-                    vert, uvs, lv2, boneWeights, ref currV, uv2_arr[flagIntex], uv_arr[flagIntex], meshPartType);
+                locT[partIndex] = ReadMeshPart(bytes, containsBoneWeights, accuracy, mult, boneCountBits,
+                    vert, uvs, lv2, boneWeights, ref currV, gradTypes[partIndex], gradIndices[partIndex], meshPartType);
             else
-                locT[flagIntex] = ReadMeshPart(bytes, containsBoneWeights, accuracy, mult, boneCountBits,
+                locT[partIndex] = ReadMeshPart(bytes, containsBoneWeights, accuracy, mult, boneCountBits,
                     vert, uvs, lv2, boneWeights, ref currV, 0, 0, meshPartType);
         }
 
         // Merges parts by offsetting local indices. For example, local index 2 in a part starting
         // at vertex 40 becomes 42.
         int totalLocT = 0;
-        for (flagIntex = 0; flagIntex < localPartCount; flagIntex++)
-            totalLocT += locT[flagIntex].Length;
+        for (partIndex = 0; partIndex < localPartCount; partIndex++)
+            totalLocT += locT[partIndex].Length;
         int[] triArr = new int[totalLocT];
-        int internString = 0;
+        int partStart = 0;
         currIndex = 0;
-        for (flagIntex = 0; flagIntex < localPartCount; flagIntex++)
+        for (partIndex = 0; partIndex < localPartCount; partIndex++)
         {
-            internString = startIndexArr[flagIntex];
-            int max = locT[flagIntex].Length;
+            partStart = startIndexArr[partIndex];
+            int max = locT[partIndex].Length;
             for (int j = 0; j < max; j++)
             {
-                triArr[currIndex + j] = locT[flagIntex][j] + internString;
+                triArr[currIndex + j] = locT[partIndex][j] + partStart;
             }
-            currIndex += locT[flagIntex].Length;
+            currIndex += locT[partIndex].Length;
         }
         // Vertices must be assigned before triangles, because Unity checks indices against the
         // current vertex count.
@@ -282,16 +282,16 @@ public static class MeshUnParser
         int[] influenceCount = UnpackBits(bytes, 2, (localMeshVertexCount * 2 + 7) / 8);
 
         int totalBoneCount = 0;
-        int flagIntex;
-        for (flagIntex = 0; flagIntex < localMeshVertexCount; flagIntex++)
-            totalBoneCount += influenceCount[flagIntex] + 1;
+        int vertexIndex;
+        for (vertexIndex = 0; vertexIndex < localMeshVertexCount; vertexIndex++)
+            totalBoneCount += influenceCount[vertexIndex] + 1;
 
         int[] boneArr = UnpackBits(bytes, boneCountBits, (totalBoneCount * boneCountBits + 7) / 8);
 
         int mainCounter = 0;
         float v, v2, v3;
         // Maps a byte 0..255 onto 0..1.
-        float div100 = 1 / 255f;
+        float div255 = 1 / 255f;
         for (int i = 0; i < localMeshVertexCount; i++)
         {
             int ic = influenceCount[i];
@@ -299,17 +299,17 @@ public static class MeshUnParser
             if (ic > 0)
             {
                 boneWeights[currIndex + i].boneIndex1 = boneArr[mainCounter++];
-                v = bytes[bIndex++] * div100;
+                v = bytes[bIndex++] * div255;
                 boneWeights[currIndex + i].weight0 = v;
                 if (ic > 1)
                 {
                     boneWeights[currIndex + i].boneIndex2 = boneArr[mainCounter++];
-                    v2 = bytes[bIndex++] * div100;
+                    v2 = bytes[bIndex++] * div255;
                     boneWeights[currIndex + i].weight1 = v2;
                     if (ic > 2)
                     {
                         boneWeights[currIndex + i].boneIndex3 = boneArr[mainCounter++];
-                        v3 = bytes[bIndex++] * div100;
+                        v3 = bytes[bIndex++] * div255;
 
                         boneWeights[currIndex + i].weight2 = v3;
                         boneWeights[currIndex + i].weight3 = 1f - v3 - v2 - v;
@@ -342,28 +342,28 @@ public static class MeshUnParser
         Matrix4x4[] bindPoses = new Matrix4x4[bindCount];
         // The local cursor starts at the highest byte of a float and walks down. The +7 then jumps
         // to the highest byte of the next float. bIndex moves only once, after the loop.
-        int flagIntex = bIndex + 3;
+        int cursor = bIndex + 3;
 
         for (int i = 0; i < bindCount; i++)
         {
-            bindPoses[i].m00 = toFloat(b[flagIntex--] << 24 | b[flagIntex--] << 16 | b[flagIntex--] << 8 | b[flagIntex]);
+            bindPoses[i].m00 = toFloat(b[cursor--] << 24 | b[cursor--] << 16 | b[cursor--] << 8 | b[cursor]);
 
-            flagIntex += 7;
-            bindPoses[i].m10 = toFloat(b[flagIntex--] << 24 | b[flagIntex--] << 16 | b[flagIntex--] << 8 | b[flagIntex]);
+            cursor += 7;
+            bindPoses[i].m10 = toFloat(b[cursor--] << 24 | b[cursor--] << 16 | b[cursor--] << 8 | b[cursor]);
 
-            flagIntex += 7;
-            bindPoses[i].m01 = toFloat(b[flagIntex--] << 24 | b[flagIntex--] << 16 | b[flagIntex--] << 8 | b[flagIntex]);
+            cursor += 7;
+            bindPoses[i].m01 = toFloat(b[cursor--] << 24 | b[cursor--] << 16 | b[cursor--] << 8 | b[cursor]);
 
-            flagIntex += 7;
-            bindPoses[i].m11 = toFloat(b[flagIntex--] << 24 | b[flagIntex--] << 16 | b[flagIntex--] << 8 | b[flagIntex]);
+            cursor += 7;
+            bindPoses[i].m11 = toFloat(b[cursor--] << 24 | b[cursor--] << 16 | b[cursor--] << 8 | b[cursor]);
 
-            flagIntex += 7;
-            bindPoses[i].m03 = toFloat(b[flagIntex--] << 24 | b[flagIntex--] << 16 | b[flagIntex--] << 8 | b[flagIntex]);
+            cursor += 7;
+            bindPoses[i].m03 = toFloat(b[cursor--] << 24 | b[cursor--] << 16 | b[cursor--] << 8 | b[cursor]);
 
-            flagIntex += 7;
-            bindPoses[i].m13 = toFloat(b[flagIntex--] << 24 | b[flagIntex--] << 16 | b[flagIntex--] << 8 | b[flagIntex]);
+            cursor += 7;
+            bindPoses[i].m13 = toFloat(b[cursor--] << 24 | b[cursor--] << 16 | b[cursor--] << 8 | b[cursor]);
 
-            flagIntex += 7;
+            cursor += 7;
             bindPoses[i].m22 = 1;
             bindPoses[i].m33 = 1;
 
@@ -389,9 +389,9 @@ public static class MeshUnParser
     {
         // A depth byte of 25 gives z = -0.25.
         float z = -baseStream[bIndex++] / 100f;
-        int lx = (short)((baseStream[bIndex + 1] << 8) | (baseStream[bIndex]));
+        int partVertexCount = (short)((baseStream[bIndex + 1] << 8) | (baseStream[bIndex]));
         bIndex += 2;
-        int maxIndex = currIndex + lx;
+        int maxIndex = currIndex + partVertexCount;
         // Type 1 divides the direction by its squared length. For example, direction (4,0) becomes
         // (0.25,0), so a vertex 4 units along it gets uv.x = 1.
         if (gradType > 0)
@@ -429,11 +429,11 @@ public static class MeshUnParser
         // Bit widths grow by accuracy, since finer steps need more bits.
         int lgX = baseStream[bIndex++] + accuracy;
         int lgY = baseStream[bIndex++] + accuracy;
-        int xlength = (lx * lgX + 7) / 8;
-        int ylength = (lx * lgY + 7) / 8;
+        int xlength = (partVertexCount * lgX + 7) / 8;
+        int ylength = (partVertexCount * lgY + 7) / 8;
         UnpackToVertex(vert, z, currIndex, maxIndex, baseStream, lgX, lgY, xlength, ylength, lgMinX, lgMinY, mult);
         if (containsBoneWeights)
-            ReadBoneWeights(baseStream, boneCountBits, boneWeights, currIndex, lx);
+            ReadBoneWeights(baseStream, boneCountBits, boneWeights, currIndex, partVertexCount);
 
         if (meshType != 0)
         {
@@ -471,7 +471,7 @@ public static class MeshUnParser
 
         // These indices are local to this part. The caller offsets them.
         int[] triangles = TriSerializer.Read(baseStream, ref bIndex);
-        currIndex = currIndex + lx;
+        currIndex = currIndex + partVertexCount;
         return triangles;
     }
 
@@ -581,16 +581,16 @@ public static class MeshUnParser
     {
         int mask = (1 << lgx) - 1;
 
-        int au = currIndex;
+        int vertexIndex = currIndex;
         int buffer = 0;
         int index = 0;
         for (int x = bIndex; x < bIndex + xL; x++)
         {
             buffer |= bytes[x] << index;
             index += 8;
-            while (index >= lgx && au < maxIndex)
+            while (index >= lgx && vertexIndex < maxIndex)
             {
-                vert[au++].x = minx + (buffer & mask) / mult;
+                vert[vertexIndex++].x = minx + (buffer & mask) / mult;
                 buffer >>= lgx;
                 index -= lgx;
             }
@@ -602,18 +602,18 @@ public static class MeshUnParser
     /// </summary>
     static void UnpackToVertexX4(Vector3[] vert, int currIndex, int maxIndex, byte[] bytes, int xL, float minx, float mult)
     {
-        int au = currIndex;
+        int vertexIndex = currIndex;
         int buffer = 0;
         for (int x = bIndex; x < bIndex + xL; x++)
         {
             buffer = bytes[x];
-            if (au < maxIndex - 1)
+            if (vertexIndex < maxIndex - 1)
             {
-                vert[au++].x = minx + (buffer & 15) / mult;
-                vert[au++].x = minx + ((buffer & 240) >> 4) / mult;
+                vert[vertexIndex++].x = minx + (buffer & 15) / mult;
+                vert[vertexIndex++].x = minx + ((buffer & 240) >> 4) / mult;
             }
             else
-                vert[au++].x = minx + (buffer & 15) / mult;
+                vert[vertexIndex++].x = minx + (buffer & 15) / mult;
         }
         bIndex += xL;
     }
@@ -622,10 +622,10 @@ public static class MeshUnParser
     /// </summary>
     static void UnpackToVertexX8(Vector3[] vert, int currIndex, int maxIndex, byte[] bytes, int xL, float minx, float mult)
     {
-        int au = currIndex;
+        int vertexIndex = currIndex;
         for (int x = bIndex; x < bIndex + xL; x++)
         {
-            vert[au++].x = minx + bytes[x] / mult;
+            vert[vertexIndex++].x = minx + bytes[x] / mult;
         }
         bIndex += xL;
     }
@@ -635,7 +635,7 @@ public static class MeshUnParser
     {
         int mask = (1 << lgy) - 1;
 
-        int au = currIndex;
+        int vertexIndex = currIndex;
         int buffer = 0;
         int index = 0;
         for (int x = bIndex; x < bIndex + yL; x++)
@@ -643,11 +643,11 @@ public static class MeshUnParser
             buffer |= bytes[x] << index;
             index += 8;
 
-            while (index >= lgy && au < maxIndex)
+            while (index >= lgy && vertexIndex < maxIndex)
             {
                 // Depth is written only in the Y pass.
-                vert[au].z = z;
-                vert[au++].y = miny + (buffer & mask) / mult;
+                vert[vertexIndex].z = z;
+                vert[vertexIndex++].y = miny + (buffer & mask) / mult;
                 buffer >>= lgy;
                 index -= lgy;
             }
@@ -656,33 +656,33 @@ public static class MeshUnParser
     }
     static void UnpackToVertexY4(Vector3[] vert, int currIndex, int maxIndex, byte[] bytes, int yL, float miny, float mult, float z)
     {
-        int au = currIndex;
+        int vertexIndex = currIndex;
         int buffer = 0;
         for (int x = bIndex; x < bIndex + yL; x++)
         {
             buffer = bytes[x];
-            if (au < maxIndex - 1)
+            if (vertexIndex < maxIndex - 1)
             {
-                vert[au].z = z;
-                vert[au++].y = miny + (buffer & 15) / mult;
-                vert[au].z = z;
-                vert[au++].y = miny + ((buffer & 240) >> 4) / mult;
+                vert[vertexIndex].z = z;
+                vert[vertexIndex++].y = miny + (buffer & 15) / mult;
+                vert[vertexIndex].z = z;
+                vert[vertexIndex++].y = miny + ((buffer & 240) >> 4) / mult;
             }
             else
             {
-                vert[au].z = z;
-                vert[au++].y = miny + (buffer & 15) / mult;
+                vert[vertexIndex].z = z;
+                vert[vertexIndex++].y = miny + (buffer & 15) / mult;
             }
         }
         bIndex += yL;
     }
     static void UnpackToVertexY8(Vector3[] vert, int currIndex, int maxIndex, byte[] bytes, int yL, float miny, float mult, float z)
     {
-        int au = currIndex;
+        int vertexIndex = currIndex;
         for (int x = bIndex; x < bIndex + yL; x++)
         {
-            vert[au].z = z;
-            vert[au++].y = miny + bytes[x] / mult;
+            vert[vertexIndex].z = z;
+            vert[vertexIndex++].y = miny + bytes[x] / mult;
         }
         bIndex += yL;
     }

@@ -73,10 +73,10 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 	void Start()
 	{
 		GameObject mainGO = GameObject.Find("MainSceneObject");
-		Transform[] array = mainGO.GetComponentsInChildren<Transform>();
+		Transform[] transforms = mainGO.GetComponentsInChildren<Transform>();
 		
-		foreach (Transform t in array) {
-			_activeGO = array[0].gameObject;
+		foreach (Transform t in transforms) {
+			_activeGO = transforms[0].gameObject;
 			Debug.Log(_activeGO.name);
 		}
 		
@@ -129,7 +129,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 
 			else if (name.EndsWith (":cheat"))
 			{
-				var home = child.GetComponent <WidgetWobbleReaction> ();
+				var cheat = child.GetComponent <WidgetWobbleReaction> ();
 				if (HideCheatButton)
 					ObjectUtils.Dispose (child);
 			}
@@ -225,8 +225,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 		        
 		        if (PlayerPrefs.HasKey("drawingBannerCross"))
 		        {
-					var createrestructure = PlayerPrefs.GetFloat("drawingBannerCross");
-			        PlayerPrefs.SetFloat("drawingBannerCross", createrestructure = createrestructure - 1);
+			        PlayerPrefs.SetFloat("drawingBannerCross", PlayerPrefs.GetFloat("drawingBannerCross") - 1);
 		        }
 		        
 		        if (PlayerPrefs.HasKey("drawingInAppBanCh"))
@@ -242,8 +241,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 	        {
 		        if (PlayerPrefs.HasKey("arrowBannerCross") && InAppProducts.instance.GetUnlock("AllPack"))
 		        {
-			        var createrestructure = PlayerPrefs.GetFloat("arrowBannerCross");
-			        PlayerPrefs.SetFloat("arrowBannerCross", createrestructure = createrestructure - 1);
+			        PlayerPrefs.SetFloat("arrowBannerCross", PlayerPrefs.GetFloat("arrowBannerCross") - 1);
 		        }
 		        
 		        if (PlayerPrefs.HasKey("arrowInAppBanCh"))
@@ -266,17 +264,17 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 	        
             // FirstRate starts at 2. The first qualifying trip home lowers it to 1 and leaves. The
             // second sets it to 0 and shows the rating screen.
-            int card = PlayerPrefs.GetInt("FirstRate", 2);
-            if (card > 0)
+            int firstRate = PlayerPrefs.GetInt("FirstRate", 2);
+            if (firstRate > 0)
             {
-	            if (card - 1 == 0)
+	            if (firstRate - 1 == 0)
 	            {
 		            PlayerPrefs.SetInt("FirstRate", 0);
 		            ShowRate();
 	            }
 	            else
 	            {
-		            PlayerPrefs.SetInt("FirstRate", card - 1);
+		            PlayerPrefs.SetInt("FirstRate", firstRate - 1);
 		            __unlock_home = true;
 		            home_now();
 	            }
@@ -314,7 +312,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
         AudioController.FadeAll(0.5f, 0f);
         _btnHome.SetActive(false);
 
-        GameObject go = Instantiate(RateAppMenu) as GameObject;
+        GameObject go = Instantiate(RateAppMenu);
         Camera camera = Camera.main;
 
         go.transform.position = camera.transform.position + Vector3.forward * 9;
@@ -340,7 +338,7 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
         AudioController.FadeAll(0.5f, 0f);
         _btnHome.SetActive(false);
 
-        GameObject go = Instantiate(SecondRateAppMenu) as GameObject;
+        GameObject go = Instantiate(SecondRateAppMenu);
         Camera camera = Camera.main;
 
         go.transform.position = camera.transform.position + Vector3.forward * 9;
@@ -498,12 +496,12 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
 		var widget_under_mouse = SpriteGUIController.Instance.WidgetUnderMouse;
 		if (widget_under_mouse != null && mouse.GetButtonDown(0))
 		{	var name = widget_under_mouse.name;
-			var sub1 = SplitStr (ref name, ":");
-			var sub2 = SplitStr (ref sub1, "=");
+			var widget_sub = SplitStr (ref name, ":");
+			var widget_val = SplitStr (ref widget_sub, "=");
 			wobble = widget_under_mouse.GetComponent <WidgetWobbleReaction> ();
 
-			if (sub1 != null)
-			{	switch (sub1)
+			if (widget_sub != null)
+			{	switch (widget_sub)
 				{	
 					case "color":
 						if (c2p != null)
@@ -821,16 +819,16 @@ public class GUI_Reactions_New : MonoBehaviourSingleton <GUI_Reactions_New>
             }
             else
             {
-	            bool sw = true;
+	            bool speak = true;
 	            // The colour name is spoken only when "[vol]" is 1 and the voice group is not
 	            // already playing sounds, so voices never overlap.
-	            int p = ScenarioPlayer.GetIntVar("[vol]", 1, false);
-	            if ((p == 1))
+	            int vol = ScenarioPlayer.GetIntVar("[vol]", 1, false);
+	            if ((vol == 1))
 	            {
-		            AudioController.Group s = AudioController.GetGroup(Audio.GroupName_Voice);
-		            if (s != null) Debug.Log("group.name: " + s.name + "\ngroup.SoundsCount: " + s.SoundsCount);
-		            if (s != null && s.SoundsCount != 0) { sw = false; }
-		            if (sw)
+		            AudioController.Group group = AudioController.GetGroup(Audio.GroupName_Voice);
+		            if (group != null) Debug.Log("group.name: " + group.name + "\ngroup.SoundsCount: " + group.SoundsCount);
+		            if (group != null && group.SoundsCount != 0) { speak = false; }
+		            if (speak)
 		            {
 			            string name_play = string.Empty;
 			            // Only exact RGB matches are spoken; alpha is ignored. Any other colour

@@ -42,8 +42,7 @@ public class CustomScreen
     public static Vector2 GetMousePos()
     {
         // Uses the mouse position, which Unity also fills from the first touch on devices.
-        Vector2 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        return mousePos;
+        return Camera.main.ScreenToWorldPoint(Input.mousePosition);
     }
 
     /// <summary>
@@ -53,12 +52,12 @@ public class CustomScreen
     {
         // Includes inactive-safe children found by GetComponentsInChildren on active renderers
         // only; with none, a zero-size box at the transform is returned.
-        Renderer[] renderer = t.GetComponentsInChildren<Renderer>();
-        Bounds bound = renderer.Length > 0 ? renderer[0].bounds : new Bounds(t.position, Vector3.zero);
+        Renderer[] renderers = t.GetComponentsInChildren<Renderer>();
+        Bounds bound = renderers.Length > 0 ? renderers[0].bounds : new Bounds(t.position, Vector3.zero);
 
         // The first renderer is merged with itself once, which leaves the box unchanged.
-        if (renderer.Length >= 1)
-            foreach (Renderer r in renderer)
+        if (renderers.Length >= 1)
+            foreach (Renderer r in renderers)
                 bound = Add(bound, r.bounds);
 
         return bound;
@@ -79,17 +78,13 @@ public class CustomScreen
 
     public static Transform GetClickObj()
     {
-        Transform probObj;
-
         RaycastHit hit;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
         // Only 3D colliders are hit here; use GetClickObj2D for 2D colliders.
         if (Physics.Raycast(ray, out hit))
         {
-            probObj = hit.transform;
-
-            return probObj;
+            return hit.transform;
         }
         else
         {

@@ -103,7 +103,7 @@ public class MgTransparentEffect : MonoBehaviour
 		_noEffect = false;
 		
 		// Frames assume 60 per second scaled by speed, e.g. 30 frames at speed 1 is 0.5 s.
-		_duration = (float)frameCount / ( speed * 60f );
+		_duration = frameCount / ( speed * 60f );
 		
 		_endAlpha = alphaEnd;
 		// The fade always starts from the opposite extreme, 1 - end, not from the current alpha.

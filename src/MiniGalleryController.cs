@@ -81,7 +81,7 @@ public class MiniGalleryController : BaseBehavior
     private float __galleryLength;
     private float __minLocal;
     private float __maxLocal;
-    private float _x1;
+    private float _itemW;
 
     private int _startPack;
     private int _endPack = 4;
@@ -218,17 +218,14 @@ public class MiniGalleryController : BaseBehavior
         float shortPushRange = 0.45f * this._itemWFull;
         float tapRadius = 1.1f;
         float swipeStartTime = Time.time;
-        Vector2 pixelsToUnitsMultiplier = TouchKit.instance.pixelsToUnityUnitsMultiplier;
-        float velocity = pixelsToUnitsMultiplier.x;
+        float unitsPerPixel = TouchKit.instance.pixelsToUnityUnitsMultiplier.x;
 
         float pixelIsPerCm = TouchKit.instance.ScreenPixelsPerCm;       // use value in Cm
         float swipeVelocity = 0f;
 
-        float shortPushRangeInCm = shortPushRange / pixelIsPerCm;
-
         // Touch area is the gallery bounds converted from world units to screen pixels, centred on
         // the gallery's screen point; gestures outside it are ignored.
-        TKRect touchZone = new TKRect(this._multiplyUnits.x * this._galleryBounds.size.x, this._multiplyUnits.y * this._galleryBounds.size.y, (Vector2)this.workCamera.WorldToScreenPoint(this._galleryBounds.center));
+        TKRect touchZone = new TKRect(this._multiplyUnits.x * this._galleryBounds.size.x, this._multiplyUnits.y * this._galleryBounds.size.y, this.workCamera.WorldToScreenPoint(this._galleryBounds.center));
 
         this._tapRecognizer = new TKTapRecognizer(0.8f, tapRadius);
         this._tapRecognizer.boundaryFrame = touchZone;
@@ -256,7 +253,7 @@ public class MiniGalleryController : BaseBehavior
 
             if (r.state == TKGestureRecognizerState.Recognized)
             {
-                swipeVelocity = velocity * r.swipeVelocity * pixelIsPerCm;
+                swipeVelocity = unitsPerPixel * r.swipeVelocity * pixelIsPerCm;
                 swipeStartTime = Time.time;
 
                 if (r.completedSwipeDirection == TKSwipeDirection.Left)
@@ -295,7 +292,7 @@ public class MiniGalleryController : BaseBehavior
             }
 
             this._v_cached = this.transform.localPosition;
-            this._v_cached.x = this._v_cached.x + velocity * r.deltaTranslation.x;
+            this._v_cached.x = this._v_cached.x + unitsPerPixel * r.deltaTranslation.x;
 
             this.UpdateScrollBox(this._v_cached);
             return;
@@ -538,9 +535,9 @@ public class MiniGalleryController : BaseBehavior
             // Boxes within one box width of centre grow by up to activeItemGrowth along a quarter
             // sine; e.g. with growth 0.2 a box at centre gets scale 1.2, one at half a width about
             // 1.14, one at a full width 1.
-            if (Mathf.Abs(localX) < this._x1)
+            if (Mathf.Abs(localX) < this._itemW)
             {
-                size += this.activeItemGrowth * Mathf.Sin(((this._x1 - Mathf.Abs(localX)) / this._x1) * PI05);
+                size += this.activeItemGrowth * Mathf.Sin(((this._itemW - Mathf.Abs(localX)) / this._itemW) * PI05);
             }
 
             item.transform.localScale = new Vector3(size, size, 1f);
@@ -683,16 +680,16 @@ public class MiniGalleryController : BaseBehavior
 		if (this._activeItem.GetComponent<Collider>().Raycast(this.workCamera.ScreenPointToRay(mousePos), out hit, this._colliderDistance))
 
 		{
-			OpenUIView OPuiT = this._activeItem.GetComponentInChildren<OpenUIView>();
-			var OPpromoUiT = this._activeItem.GetComponentInChildren<OpenUIViewPromo>();
-			if (OPpromoUiT != null)
+			OpenUIView openView = this._activeItem.GetComponentInChildren<OpenUIView>();
+			var promoView = this._activeItem.GetComponentInChildren<OpenUIViewPromo>();
+			if (promoView != null)
 			{
 				OpenUIViewPromo.lockPromoTouches = false;
 			}
 
-			if (OPuiT != null)
+			if (openView != null)
 			{
-				OPuiT.Invoke("DoTouch", 0f);
+				openView.Invoke("DoTouch", 0f);
 			}
 			else
 			{
@@ -808,12 +805,12 @@ public class MiniGalleryController : BaseBehavior
 			return;
 		}
 	
-		GameObject item;
+		GameObject character;
 		BoxDataHolder box = this._boxData[this._activeItem.name];
-		item = box.character;
+		character = box.character;
 		// The third character of the character's name is read as its box index within the pack; a
 		// non-digit gives 0.
-		char idx = item.name[2];
+		char idx = character.name[2];
 		if (!int.TryParse(idx.ToString(), out this._itemIndex))
 		{
 			this._itemIndex = 0;
@@ -1171,17 +1168,17 @@ public class MiniGalleryController : BaseBehavior
         const float delay = 0.9f;
         System.Action action = () =>
             {
-                GameObject tmp;
+                GameObject infoView;
                 if (AppSettings.instance.appInfo.activeAppType == MageAppType.paid || AppSettings.instance.appInfo.activeAppType == MageAppType.lite)
                 {
-                    tmp = GameObject.Find("infoUIView(Clone)");
+                    infoView = GameObject.Find("infoUIView(Clone)");
                 }
                 else
                 {
-                    tmp = GameObject.Find("infoUIViewLite(Clone)");
+                    infoView = GameObject.Find("infoUIViewLite(Clone)");
                 }
 
-                tmp.GetComponentInChildren<CloseUIView>().Invoke("DoTouch", 0f);
+                infoView.GetComponentInChildren<CloseUIView>().Invoke("DoTouch", 0f);
                 SceneManager.LoadScene(2);
             };
         this.StartCoroutine(MgCoroutineHelper.WaitThenCallback(delay, action));
@@ -1304,19 +1301,19 @@ public class MiniGalleryController : BaseBehavior
 
             if (item.Value.tag == pack.ToString())
             {
-                bool needAdd = false;
+                bool nextInSamePack = false;
                 // At the largest key the next box is the wrapped one at the smallest key.
-                var inMiddle = (item.Key == this._maxKey);
-                if (!inMiddle)
+                var isLastKey = (item.Key == this._maxKey);
+                if (!isLastKey)
                 {
-                    needAdd = this._items[item.Key + (int)this._itemWFull].tag == pack.ToString();
+                    nextInSamePack = this._items[item.Key + (int)this._itemWFull].tag == pack.ToString();
                 }
                 else
                 {
-                    needAdd = this._items[this._minKey].tag == pack.ToString();
+                    nextInSamePack = this._items[this._minKey].tag == pack.ToString();
                 }
 
-                if (!needAdd)
+                if (!nextInSamePack)
                 {
                     /////// CREATE ADS
                     var newObj = Instantiate(this.sourceBoxes[pack]);
@@ -1338,7 +1335,7 @@ public class MiniGalleryController : BaseBehavior
                     newObj.transform.parent = this.transform;
                     newObj.transform.position = item.Value.transform.position + (Vector3.right * this._itemWFull);
 
-                    if (inMiddle)
+                    if (isLastKey)
                     {
                         this._items.Add(this._maxKey + (int)this._itemWFull, newObj);
                     }
@@ -1390,18 +1387,18 @@ public class MiniGalleryController : BaseBehavior
         {
             if (item.Value.tag == pack.ToString())
             {
-                bool rplce = false;
-                var inMiddle = (item.Key == this._maxKey);
-                if (!inMiddle)
+                bool nextInSamePack = false;
+                var isLastKey = (item.Key == this._maxKey);
+                if (!isLastKey)
                 {
-                    rplce = this._items[item.Key + (int)this._itemWFull].tag == pack.ToString();
+                    nextInSamePack = this._items[item.Key + (int)this._itemWFull].tag == pack.ToString();
                 }
                 else
                 {
-                    rplce = this._items[this._minKey].tag == pack.ToString();
+                    nextInSamePack = this._items[this._minKey].tag == pack.ToString();
                 }
 
-                if (!rplce)
+                if (!nextInSamePack)
                 {
                     int posX = item.Key;
                     SortedDictionary<int, GameObject> tmpBox = new SortedDictionary<int, GameObject>();
@@ -1534,12 +1531,12 @@ public class MiniGalleryController : BaseBehavior
         this._itemDistance = this.ItemDistanceByAspect[aspect];
 
         Bounds boxBounds = this.sourceBoxes[0].GetComponentInChildren<Renderer>().bounds;
-        this._x1 = (int)boxBounds.size.x;
+        this._itemW = (int)boxBounds.size.x;
         // The pitch between box centres is the rendered box width plus the aspect-dependent gap,
         // both truncated to whole units; e.g. a 400.7 wide box with a gap of 240 gives 640. Item
         // keys are built by stepping this value, so it must stay integral for key arithmetic like
         // key + itemWFull to find neighbours.
-        this._itemWFull = this._x1 + (int)this._itemDistance;
+        this._itemWFull = this._itemW + (int)this._itemDistance;
         this._galerryH = boxBounds.size.y + 64f;
 
         this._galleryBounds = new Bounds(boxBounds.center, new Vector3(3 * this._itemWFull, this._galerryH, 0f));
@@ -1584,9 +1581,9 @@ public class MiniGalleryController : BaseBehavior
             mic.packIndex = tmpPack;
 
             // Looker components are removed from the copies so gallery boxes stay still.
-            foreach (Looker item2 in instanObject.GetComponentsInChildren<Looker>(true))
+            foreach (Looker looker in instanObject.GetComponentsInChildren<Looker>(true))
             {
-                DestroyObject(item2);
+                DestroyObject(looker);
             }
 
             instanObject.SetActive(true);
@@ -1617,9 +1614,9 @@ public class MiniGalleryController : BaseBehavior
     {
         if (this._activeItem != null)
         {
-            GameObject item;
-			item = this._boxData[this._activeItem.name].character;
-            if (!int.TryParse(item.name[2].ToString(), out this._itemIndex))
+            GameObject character;
+			character = this._boxData[this._activeItem.name].character;
+            if (!int.TryParse(character.name[2].ToString(), out this._itemIndex))
             {
                 this._itemIndex = 0;
             }

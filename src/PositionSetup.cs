@@ -28,7 +28,7 @@ public class PositionSetup : BaseBehavior {
         // Without a camera the ratio comes from screen pixels.
         if (camera == null)
         {
-            aspectRatio = (float)Screen.width / (float)Screen.height;
+            aspectRatio = (float)Screen.width / Screen.height;
         }
         else
         {

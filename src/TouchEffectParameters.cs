@@ -24,7 +24,7 @@ public class TouchEffectParameters
 		{
 			// Each cycle adds one half-turn beyond the initial quarter-turn, ending at
 			// (cycles+1)π.
-			var angle = (0.5f + t * ((float)cycles + 0.5f)) * Mathf.PI;
+			var angle = (0.5f + t * (cycles + 0.5f)) * Mathf.PI;
 			var a = Mathf.Pow(t, powerDecay);
 			var b = amplitude * (1f - a) * Mathf.Sin(angle);
 			scale.x = scale.x * (1f + b);
@@ -41,9 +41,7 @@ public class TouchEffectParameters
 			var a = Mathf.Pow(t, powerDecay);
 			// The spin slows as t nears 1 and is frame-rate scaled through smoothDeltaTime.
 			var b = speed * (1f - a) * Time.smoothDeltaTime;
-			Vector3 vector = eulerAngles;
-			vector.z += b;
-			eulerAngles = vector;
+			eulerAngles.z += b;
 			return true;
 		}
 		return false;

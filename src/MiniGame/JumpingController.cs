@@ -29,7 +29,6 @@ namespace MiniGame
                 base.Move();
                 ScalePers();
                 Vector2 direction = mousePos - this.gameObject.transform.position;
-                float distance = Vector2.Distance(this.gameObject.transform.position, mousePos);
                
                 // Direction is filtered through the jump-specific block before scaling by speed.
                 direction = BlockJumpDirection(direction);

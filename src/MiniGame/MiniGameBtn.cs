@@ -42,7 +42,7 @@ namespace MiniGame
                 pos += 180;
 
                 int randIndex = 0;
-                int randIndex2 = 0;
+                int centerRandIndex = 0;
                
                 if (btnActTxtr != null && btnActTxtr.Count != 0)
                 {
@@ -55,8 +55,8 @@ namespace MiniGame
                 }
                 if (centerTxtr != null && centerTxtr.Count != 0)
                 {
-                    randIndex2 = Random.Range(0, centerTxtr.Count);
-                    SetBtnMaterial(instBtn, "monkey", randIndex2, centerTxtr, true);
+                    centerRandIndex = Random.Range(0, centerTxtr.Count);
+                    SetBtnMaterial(instBtn, "monkey", centerRandIndex, centerTxtr, true);
                 }
 
                 _instBtns.Add(instBtn);
@@ -132,9 +132,8 @@ namespace MiniGame
         void SetBtnMaterial(GameObject instBtn, string objName, int index, List<Texture> curArr, bool activeParam = false)
         {
             GameObject g = MgUnityExtension.FindChild(instBtn, objName);
-            Material tmp = g.GetComponent<MeshRenderer>().sharedMaterial;
             // A new material per button, so changing its texture leaves the shared material alone.
-            Material mat = new Material(tmp);
+            Material mat = new Material(g.GetComponent<MeshRenderer>().sharedMaterial);
             mat.mainTexture = curArr[index];
             g.GetComponent<MeshRenderer>().material = mat;
             // Removes the used texture so later buttons in this run do not repeat it; this changes

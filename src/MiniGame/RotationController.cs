@@ -15,7 +15,6 @@ namespace MiniGame
             base.Move();
             ScalePers();
             Vector2 direction = mousePos - this.gameObject.transform.position;
-            float distance = Vector2.Distance(this.gameObject.transform.position, mousePos);
            
             // Direction is not normalised, so step size grows with distance to the touch point
             // before the block is applied.

@@ -29,7 +29,6 @@ namespace MiniGame
                 base.Move();
                 ScalePers();
                 Vector2 direction = mousePos - this.gameObject.transform.position;
-                float distance = Vector2.Distance(this.gameObject.transform.position, mousePos);
                
                 direction = BlockDirection(direction);
                 // Step is raw direction times moveSpeed, so a farther touch point gives a bigger

@@ -590,10 +590,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 
     public string GetFullVersionUri()
     {
-      string _fullVersionAppId = string.Empty;
-      _fullVersionAppId = GetBundleIdentifier(MageAppType.paid);
-
-      return MgCommonUtils.GetAppStoreUriWithoutRef(_fullVersionAppId);
+      return MgCommonUtils.GetAppStoreUriWithoutRef(GetBundleIdentifier(MageAppType.paid));
     }
 
     /// <summary>
@@ -774,8 +771,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
           _splitBinary = new Dictionary<MageAppType, bool>().DefValueForEnumKey(false);
         }
 
-        var temp = _splitBinary.SafeGet(_activeAppType, false);
-        return temp;
+        return _splitBinary.SafeGet(_activeAppType, false);
       }
       private set
       {
@@ -1456,7 +1452,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 
     [InspectorComment(CommentType.None, "Screen SleepTimeout.NeverSleep = -1 or SleepTimeout.SystemSetting = -2")]
     [InspectorRange(-2f, 300f)]
-    public int sleepTimeout = -1;
+    public int sleepTimeout = SleepTimeout.NeverSleep;
   }
   //< !- class UISettings
 

@@ -97,8 +97,8 @@ public class FVTSwitchAppButton : MonoBehaviour
     {
       // Waits a random pause between inactivityTime and inactivityTime plus 2.1 seconds, for
       // example 2 to 4.1 seconds with the default, before each wobble.
-      float tw = UnityEngine.Random.Range (inactivityTime, inactivityTime + 2.1f);
-      yield return new WaitForSeconds (tw);
+      float waitTime = UnityEngine.Random.Range (inactivityTime, inactivityTime + 2.1f);
+      yield return new WaitForSeconds (waitTime);
       _startTime = Time.time;
       isReaction = true;
 

@@ -11,7 +11,7 @@ using RENNOVIA;
 /// </summary>
 public class FVTSwitchAppController : GlobalSingletonBehaviour< FVTSwitchAppController > 
 {
-  public const int frameWaitAsync = 3;
+  public const int waitAsyncSeconds = 3;
   private string _afvUrl = string.Empty;
   GameObject _uiView;
   bool _lockAsyncTap;
@@ -39,9 +39,9 @@ public class FVTSwitchAppController : GlobalSingletonBehaviour< FVTSwitchAppCont
     tmpCamera.backgroundColor = Color.white;
     tmpCamera.clearFlags = CameraClearFlags.SolidColor;
 
-    // Waits frameWaitAsync frames (3) so the Destroy calls in CleanAppObject finish before state
+    // Waits waitAsyncSeconds seconds (3) so the Destroy calls in CleanAppObject finish before state
     // is reset and scene 0 is reloaded.
-    StartCoroutine( MgCoroutineHelper.WaitThenCallback( frameWaitAsync, () => {
+    StartCoroutine( MgCoroutineHelper.WaitThenCallback( waitAsyncSeconds, () => {
       if( tmpCamera != null ) {
         tmpCamera.gameObject.SetActive( false );
         Destroy( tmpCamera );

@@ -471,10 +471,10 @@ public static class CountryAnalyzer
 
     string json = null;
     MgLocalPrefs.instance.GetValue<string>(KEY_USER_COUNTRY_CONFIG, ref json);
-    var obj = JsonUtility.FromJson<CountryChecker>(json);
+    var config = JsonUtility.FromJson<CountryChecker>(json);
     // The file is downloaded only when the server version is newer than the cached one. Equal or
     // older versions keep the cache.
-    if (serverVersion > obj.version)
+    if (serverVersion > config.version)
     {
       string url = RENNOVIA.FileStorage.Client.AppConfigContainer + "/release/" + CONFIG_FILENAME;
       RENNOVIA.FileStorage.FileLoader.GetTextBlob(RENNOVIA.FileStorage.FileLoader.LoadSet.ProtoApp, loaderCallback, url);
@@ -532,12 +532,12 @@ public static class CountryAnalyzer
 
     string json = null;
     MgLocalPrefs.instance.GetValue<string>(KEY_USER_COUNTRY_CONFIG, ref json);
-    var obj = JsonUtility.FromJson<CountryChecker>(json);
+    var config = JsonUtility.FromJson<CountryChecker>(json);
 
     var currencyToCountries = new Dictionary<string, List<string>>();
     var countryNameToCountry = new Dictionary<string, CountryChecker.Country>();
 
-    foreach (var c in obj.countries)
+    foreach (var c in config.countries)
     {
       foreach (var n in c.currencyName)
       {
@@ -598,7 +598,7 @@ public static class CountryAnalyzer
       paramsForAnalytics.Add("user_utc_offset", utcOffset);
       // For an unknown currency, the first country in config order that matches both the language
       // and the offset wins.
-      foreach (var cc in obj.countries)
+      foreach (var cc in config.countries)
       {
         if (cc.systemLanguage.Contains(sysLang) && cc.utcOffset.Contains(utcOffset))
         {

@@ -20,8 +20,7 @@ public class RennoviaSomeAnalytics : MonoBehaviour
         {
             // Minutes are absolute ticks divided by TicksPerMinute, so a first launch 90 minutes
             // ago yields 90.
-            var timeAfterFirstLaunchInMinutes = (int)(DateTime.Now.Ticks / TicksToMinutes) - timeFirstLaunchInMinutes;
-            return timeAfterFirstLaunchInMinutes;
+            return (int)(DateTime.Now.Ticks / TicksToMinutes) - timeFirstLaunchInMinutes;
         } 
     }
 
@@ -55,8 +54,7 @@ public class RennoviaSomeAnalytics : MonoBehaviour
         }
         else
         {
-            DateTime dateTime = DateTime.Now;
-            timeFirstLaunchInMinutes = (int)(dateTime.Ticks / TicksToMinutes);
+            timeFirstLaunchInMinutes = (int)(DateTime.Now.Ticks / TicksToMinutes);
             MgLocalPrefs.instance.SetInt(KEY_TIME_FIRST_LAUNCH_IN_MINUTES, timeFirstLaunchInMinutes);
         }
 

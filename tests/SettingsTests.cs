@@ -19,14 +19,14 @@ public class SettingsTests : HostTest
         Assert.True(info.IsCurrentAppProduct("kidsdraw"));
 
         // A freemium build under the lite/full model has the paid build as its full version.
-        var type = typeof(AppSettings.AppInformation).GetProperty("activeAppType");
-        type.SetValue(info, MageAppType.freemium);
+        var activeAppTypeProperty = typeof(AppSettings.AppInformation).GetProperty("activeAppType");
+        activeAppTypeProperty.SetValue(info, MageAppType.freemium);
         try
         {
             Assert.Equal("com.studio.example.kidsdraw", info.fullVersionAppId);
             Assert.Equal("kidsdraw", info.fullVersionShortBundleId);
         }
-        finally { type.SetValue(info, MageAppType.free); }
+        finally { activeAppTypeProperty.SetValue(info, MageAppType.free); }
     }
 
     [Fact]

@@ -251,11 +251,11 @@ namespace ZalteRex.Services.Push
 				OneSignal.UnityBuilder build = OneSignal.StartInit(pnsSettings.oneSignalAppId, AppSettings.instance.appInfo.googleProjectNumber);
 				
 				//HandleNotificationOpened
-				if (apm == null)
+				if (notificationOpenedHandler == null)
 				{
-					apm = new OneSignal.NotificationOpened(HandleNotificationOpened);
+					notificationOpenedHandler = new OneSignal.NotificationOpened(HandleNotificationOpened);
 				}
-				build.HandleNotificationOpened(apm).EndInit();
+				build.HandleNotificationOpened(notificationOpenedHandler).EndInit();
 				
 				OneSignal.inFocusDisplayType = OneSignal.OSInFocusDisplayOption.Notification;
 				OneSignal.permissionObserver += OneSignal_permissionObserver;
@@ -320,7 +320,7 @@ namespace ZalteRex.Services.Push
 			yield break;
 		}
 
-		static OneSignal.NotificationOpened apm = null;
+		static OneSignal.NotificationOpened notificationOpenedHandler = null;
 
 		// Gets called when the player's subscription state changes.
 		private void OneSignal_subscriptionObserver(OSSubscriptionStateChanges stateChanges) 

@@ -138,11 +138,9 @@ public class CloseUIView : ButtonWidget
 		if (!isHookEsc)
 			return;
 
-		var key = Input.GetKeyUp(KeyCode.Escape);
-
 		// Esc is ignored while the parental gate is shown, and the input is reset so the same
 		// key-up is not handled twice.
-		if (key && !AppState.instance.isShowParentalGate)
+		if (Input.GetKeyUp(KeyCode.Escape) && !AppState.instance.isShowParentalGate)
 		{
 			Input.ResetInputAxes();
 			Touch();

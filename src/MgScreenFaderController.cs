@@ -76,7 +76,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour< MgScreenFaderCo
 			GameObject __prefab = Resources.Load< GameObject >( "UI/MgScreenFader" );
 			if ( __prefab != null )
 			{
-				_hFader = (GameObject)GameObject.Instantiate( __prefab );
+				_hFader = GameObject.Instantiate( __prefab );
 			}
 			
 			if( _hFader == null )

@@ -14,7 +14,7 @@ public class OpenClearMenu : OpenUIView
     }
     protected override void DoTouch()
     {
-        string valueString = "OpenClearMenu";
+        string eventName = "OpenClearMenu";
         var userData = new Dictionary<string, object>();
 
 
@@ -27,7 +27,7 @@ public class OpenClearMenu : OpenUIView
         }
 
         // The touch is logged even when the menu is locked or disabled.
-        Analytics.CustomEvent(valueString, userData);
+        Analytics.CustomEvent(eventName, userData);
         if (widgetSettings.canExecute == false || _mageAppState.lockWidgets) return;
 
         // The view-mode bit is set before the gate; both cancel callbacks clear it and broadcast a

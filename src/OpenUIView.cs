@@ -134,7 +134,7 @@ public class OpenUIView : ButtonWidget
 
         if (isSuccess)
         {
-            GameObject go = (GameObject)Instantiate(_handleView);
+            GameObject go = Instantiate(_handleView);
 
             if (UIContainer)
             {

@@ -77,10 +77,9 @@ public class ParentalGateControllerUni : BaseParentalGateController
 
 		while ( i < 3 )
 		{
-			var seed = System.DateTime.Now;
 			// Reseeded on every pass from the current millisecond, so passes within one
 			// millisecond draw the same number again and loop until the clock moves.
-			Random.InitState( seed.Millisecond );
+			Random.InitState( System.DateTime.Now.Millisecond );
 
 		    int randNum = Random.Range( 1, maxValue + 1 );
 
@@ -102,8 +101,7 @@ public class ParentalGateControllerUni : BaseParentalGateController
 
 	private void GenerateQuestion()
 	{
-		var origSeed = System.DateTime.Now;
-		Random.InitState( origSeed.Millisecond );
+		Random.InitState( System.DateTime.Now.Millisecond );
 
 	    int minuend = 0;
 	    int subtrahend = 0;

@@ -12,8 +12,8 @@ public class RateUsControllerUni : MonoBehaviour
 		GlobalSingletonBehaviour<AppState>.instance.uiViewMode |= MageAppUIViewMode.ReviewView;
 		TouchKit.enabledGestureRecognizers( false );
 
-		string keyCode = AnalyticsKey.Create( new RennoviaAnalyticsKey( "rw", "request" ).SetStore() );
-		GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( keyCode, new Dictionary< string, object > { { "action", "open" } } );
+		string analyticsKey = AnalyticsKey.Create( new RennoviaAnalyticsKey( "rw", "request" ).SetStore() );
+		GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( analyticsKey, new Dictionary< string, object > { { "action", "open" } } );
 
 		// Placed 15 units in front of the main camera along z.
 		transform.position = new Vector3(

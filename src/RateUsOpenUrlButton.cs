@@ -10,33 +10,29 @@ public class RateUsOpenUrlButton : BaseOpenUrlButton
 	#region Inherited from BaseOpenUrlButton
 	protected override void DoTouch()
 	{
-		string __keyCode = string.Empty;
-		
-		__keyCode = "ANDROID_FORCIBLY_OPEN_STORE";
-		
 		// The remote value is overwritten just below and is not used.
-		int forceOpen = RemoteSettings.GetInt( __keyCode, 1);
+		int forceOpen = RemoteSettings.GetInt( "ANDROID_FORCIBLY_OPEN_STORE", 1);
 
 		forceOpen = 1;
 		Debug.Log( "SASA" );
 		if ( widgetSettings.parentalGate )
 		{
-			string keyCode = AnalyticsKey.Create( new RennoviaAnalyticsKey( "rw", "request" ).SetStore() );
+			string analyticsKey = AnalyticsKey.Create( new RennoviaAnalyticsKey( "rw", "request" ).SetStore() );
 
 			// Through the gate, only a correct answer marks the app as rated, opens the review and
 			// closes the popup; a reject or close only logs its event.
 			GlobalSingletonBehaviour<AppState>.instance.parentalGateSvc.CreateUIView(
 				( p ) => {
-					GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( keyCode, new Dictionary< string, object > { { "action", "good_answer" } } );
+					GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( analyticsKey, new Dictionary< string, object > { { "action", "good_answer" } } );
 					PlayerPrefs.SetString( "Total/RENNOVIA/AppRated", "True" );
 					ReviewRequestProxy.OpenReview();
 					Destroy( UIView );
 				},
 				( r ) => {
-					GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( keyCode, new Dictionary< string, object > { { "action", "bad_answer" } } );
+					GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( analyticsKey, new Dictionary< string, object > { { "action", "bad_answer" } } );
 				},
 				( c ) => {
-					GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( keyCode, new Dictionary< string, object > { { "action", "close" } } );
+					GlobalSingletonBehaviour<AnalyticsService>.instance.TrackEvent( analyticsKey, new Dictionary< string, object > { { "action", "close" } } );
 				}
 			);			
 		}

@@ -12,8 +12,7 @@ public class UniversalBrandStyleSwitcher : MonoBehaviour
 
 	private void Start()
 	{
-		MageAppBrand __brand = PrjSettings.instance.brand;
-		SetStyle(__brand);
+		SetStyle(PrjSettings.instance.brand);
 	}
 
 	/// <summary>

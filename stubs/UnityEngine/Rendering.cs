@@ -92,7 +92,7 @@ namespace UnityEngine
             m.renderQueue = (int?)j["renderQueue"] ?? 2000;
             foreach (var p in ((JObject)j["properties"] ?? new JObject()).Properties())
                 m.m_Properties[p.Name] = p.Value.Type == JTokenType.Null ? null : p.Value is JArray ? Serialization.FromJson(p.Value, typeof(Color), null)
-                    : p.Value is JObject ? Serialization.FromJson(p.Value, typeof(Texture), null) : (object)(float)p.Value;
+                    : p.Value is JObject ? Serialization.FromJson(p.Value, typeof(Texture), null) : (float)p.Value;
             return m;
         }
 
